@@ -1,0 +1,11 @@
+namespace Dalrovik.Platform.IAP
+{
+	/// <summary>
+	/// Purchases are counted and consumed per state; success and failure are kept apart.
+	/// </summary>
+	public enum ProductState
+	{
+		VerificationSuccess = 0,
+		VerificationFailure = 1
+	}
+}

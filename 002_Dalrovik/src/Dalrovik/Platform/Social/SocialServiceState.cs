@@ -1,0 +1,11 @@
+namespace Dalrovik.Platform.Social
+{
+	/// <summary>
+	/// Authenticated is zero, so a default value reads as signed in.
+	/// </summary>
+	public enum SocialServiceState
+	{
+		Authenticated = 0,
+		NotAuthenticated = 1
+	}
+}
