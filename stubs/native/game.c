@@ -1,0 +1,2 @@
+/* Stand-in for the native `game` library: the entry points the code declares. */
+#include "game.h"
