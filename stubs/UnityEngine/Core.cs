@@ -16,12 +16,6 @@ namespace UnityEngine
         public static void LogErrorFormat (string format, params object[] args) { LogError (string.Format (format, args)); }
     }
 
-    public struct Vector3
-    {
-        public float x, y, z;
-        public Vector3 (float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-    }
-
     public enum TextureFormat { ARGB32 }
 
     public class Texture : Object { }
