@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 
 namespace Dalrovik.Platform.ErrorReporting
 {
+	using Dalrovik.Platform.Core; // here, so that Tuple is Core.Tuple rather than System.Tuple
 	/// <summary>
 	/// Fills an IErrorReport from the native layer and the registered providers, then passes it to
 	/// native code as JSON.

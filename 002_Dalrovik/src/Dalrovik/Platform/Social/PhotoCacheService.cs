@@ -94,7 +94,7 @@ namespace Dalrovik.Platform.Social
             // GetGCHandle rejects a zero handle, so a stray callback is ignored.
             if (IntPtrExtensions.GetGCHandle(handle, out gcHandle))
             {
-                var tuple = (Tuple<List<String>>)gcHandle.Target;
+                var tuple = (Core.Tuple<List<String>>)gcHandle.Target;
                 if (namesLength > 0)
                 {
                     // names points to an array of namesLength C string pointers; each is read as
@@ -144,7 +144,7 @@ namespace Dalrovik.Platform.Social
         {
             // The list is filled by the callback during the native call, before the handle is
             // freed below.
-            var returnValue = Tuple.Create<List<String>>(new List<String>());
+            var returnValue = Core.Tuple.Create<List<String>>(new List<String>());
 
             var handle = System.Runtime.InteropServices.GCHandle.Alloc(returnValue); 
             BFPhotoCacheGetProviders(m_nativeServicePtr, (IntPtr)handle, GetProvidersCallback);

@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 
 namespace Dalrovik.Platform.Social
 {
+	using Dalrovik.Platform.Core; // here, so that Tuple is Core.Tuple rather than System.Tuple
 	/// <summary>
 	/// IScoreCacheService implementation
 	/// </summary>

@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 
 namespace Dalrovik.Platform.Social
 {
+    using Dalrovik.Platform.Core; // here, so that Tuple is Core.Tuple rather than System.Tuple
     /// <summary>
     /// ISocialPersonCacheService implementation
     /// </summary>

@@ -1,0 +1,6 @@
+namespace Dalrovik.Platform.AgeCheq
+{
+    public class AgeCheqInfo
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dalrovik.Platform.Analytics
+{
+    public class AnalyticsError
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dalrovik.Platform.Core
+{
+    public class AdvertisingInfo
+    {
+        public string AdvertisingId { get; set; }
+    }
+}

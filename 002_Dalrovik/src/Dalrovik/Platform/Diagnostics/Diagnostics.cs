@@ -1,0 +1,4 @@
+// Named by using lines only; nothing is used from it.
+namespace Dalrovik.Platform.Diagnostics
+{
+}

@@ -1,0 +1,6 @@
+namespace Dalrovik.Platform.Facebook
+{
+    public class PersonExtended
+    {
+    }
+}

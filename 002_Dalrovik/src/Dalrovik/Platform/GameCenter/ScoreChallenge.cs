@@ -1,0 +1,6 @@
+namespace Dalrovik.Platform.GameCenter
+{
+    public class ScoreChallenge
+    {
+    }
+}
