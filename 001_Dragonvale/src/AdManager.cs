@@ -35,7 +35,7 @@ public class AdManager : MonoBehaviour {
 
 	// -- Shows an interstitial if the player is eligible and, unless the time gate is ignored, enough time has passed
 	// -- since the last one.
-	public static void attemptShowInterstitialAd(string id, adCallback callback, bool ignore_time_gate = false) {
+	public static void attemptShowInterstitialAd(string id, adCallback callback = null, bool ignore_time_gate = false) {
 		// The callback is invoked on every path: right away when no ad is shown, otherwise after
 		// the ad coroutine ends.
 		if ( IncentAdManager.interstitialAdsAreSuppressed()) {

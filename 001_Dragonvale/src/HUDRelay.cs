@@ -1446,7 +1446,7 @@ public class HUDRelay : MonoBehaviour
         //Transact the fee to obtain the powerup
         if( !offered_for_free )
         {
-            bool purchase_successful = m_game_manager.spendPaperPoints(cost);
+            bool purchase_successful = m_game_manager.spendPaperPoints(cost, false);
             // A false return means the spend was refused, and the caller is told the power-up did
             // not run.
             if (!purchase_successful)
@@ -1460,7 +1460,7 @@ public class HUDRelay : MonoBehaviour
         if( !offered_for_free )
         {
             UserdataManager.recordPPPurchase();
-            AnalyticsManager.sendPaperPointsSpentEvent(cost, powerup);
+            AnalyticsManager.sendPaperPointsSpentEvent(cost, powerup, false);
         }
 
         AnalyticsManager.queuePowerupUsedEvent(powerup);
@@ -1515,7 +1515,7 @@ public class HUDRelay : MonoBehaviour
 
         Vector3 position_of_basket = basket_position;
         mission_complete_effect.transform.position = new Vector3(position_of_basket.x, position_of_basket.y, 0);
-        m_basket_hit_effect_behavior[1].activate(total_points, m_paper_points_texts[0].transform.position);
+        m_basket_hit_effect_behavior[1].activate(total_points, m_paper_points_texts[0].transform.position, 1);
 
         // The counter starts after 0.9 s and runs for 0.366 s, so it ticks up as the hit effect
         // reaches the paper-points label.
@@ -1704,7 +1704,7 @@ public class HUDRelay : MonoBehaviour
 
     public void debugIncentAd()
     {
-        IncentAdManager.attemptShowIncentVideo();
+        IncentAdManager.attemptShowIncentVideo(null, null);
     }
 
     public void testMultiplier()

@@ -132,7 +132,7 @@ public class PT2Ball : BallBehavior {
 			chooseBasket(mid_x + end_x);
 		}
 		
-		if (m_properties.weight == BallProperties.BallWeight.LIGHT) {
+		if (m_properties.weight == Weight.light) {
 			MasterAudio.PlaySoundAndForget("swipe_normal_object");
 		} else {
 			MasterAudio.PlaySoundAndForget("swipe_heavy_object");

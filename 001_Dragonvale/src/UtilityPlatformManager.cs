@@ -187,7 +187,7 @@ public class UtilityPlatformManager : MonoBehaviour
 		//If we do get back a service, show the web view and then wait for the response
 		if (service != null)
 		{
-			var response = service.ShowWebView(url);
+			var response = service.ShowWebView(url, UIOrientation.Any);
 			yield return response;
 
 			//Check for error, if true, there was a problem showing the web view

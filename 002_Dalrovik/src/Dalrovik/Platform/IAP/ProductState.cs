@@ -6,6 +6,7 @@ namespace Dalrovik.Platform.IAP
 	public enum ProductState
 	{
 		VerificationSuccess = 0,
+		Purchased = VerificationSuccess,
 		VerificationFailure = 1
 	}
 }

@@ -7,6 +7,7 @@ namespace Dalrovik.Platform.IAP
 	{
 		Consumable = 0,
 		Durable = 1,
+		NonConsumable = Durable,
 		Subscription = 2
 	}
 }

@@ -12,6 +12,7 @@ namespace Dalrovik.Platform.UI
 		RatingsDialogNotConfigured = 2,
 		RatingsDialogExpired = 3,
 		MailNotConfigured = 4,
+		Unsupported = MailNotConfigured,
 		NoApplicationUpdateAvailable = 5,
 		ApplicationPromptExpired = 6,
 		NoImplementation = 7,
