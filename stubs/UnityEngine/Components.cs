@@ -20,7 +20,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        // A parameter exists once it is set; a trigger stays set until ResetTrigger.
+        // A parameter exists once it is set; a trigger stays set.
         readonly Dictionary<string, AnimatorControllerParameterType> m_types = new Dictionary<string, AnimatorControllerParameterType> ();
         readonly Dictionary<string, float> m_values = new Dictionary<string, float> ();
 
@@ -46,13 +46,10 @@ namespace UnityEngine
         }
 
         public void SetTrigger (string name) { set (name, AnimatorControllerParameterType.Trigger, 1f); }
-        public void ResetTrigger (string name) { set (name, AnimatorControllerParameterType.Trigger, 0f); }
         public void SetBool (string name, bool value) { set (name, AnimatorControllerParameterType.Bool, value ? 1f : 0f); }
         public bool GetBool (string name) { return get (name) != 0f; }
         public void SetFloat (string name, float value) { set (name, AnimatorControllerParameterType.Float, value); }
-        public float GetFloat (string name) { return get (name); }
         public void SetInteger (string name, int value) { set (name, AnimatorControllerParameterType.Int, value); }
-        public int GetInteger (string name) { return (int)get (name); }
 
         // The stand-in's controllers have no named layers.
         public int GetLayerIndex (string layerName) { return -1; }

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
 
         public void AddListener (UnityAction call) { m_listeners.Add (call); }
         public void RemoveListener (UnityAction call) { m_listeners.Remove (call); }
-        public void RemoveAllListeners () { m_listeners.Clear (); }
 
         public void Invoke ()
         {
@@ -28,7 +27,6 @@ namespace UnityEngine.Events
 
         public void AddListener (UnityAction<T0> call) { m_listeners.Add (call); }
         public void RemoveListener (UnityAction<T0> call) { m_listeners.Remove (call); }
-        public void RemoveAllListeners () { m_listeners.Clear (); }
 
         public void Invoke (T0 arg0)
         {
