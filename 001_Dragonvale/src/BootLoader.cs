@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// The script of RootScene: starts what nothing else starts (the user data, the achievements,
+/// the analytics session, the store's products and a silent sign-in), keeps the version, then
+/// loads the current level through the loading screen.
+/// </summary>
+public class BootLoader : MonoBehaviour {
+
+	void Start() {
+		UserdataManager.initializeUserdata();
+		AchievementsManager.importData();
+
+		AnalyticsManager.startSession();
+		AnalyticsManager.sendSessionStartEvent(UserdataManager.getLastVersion());
+		UserdataManager.setLastVersion(UtilityPlatformManager.getApplicationVersion());
+
+		IAPManager.setProductDescriptions();
+		GameServiceManager.attemptLogIn(true, null);
+
+		LevelLoader.loadLevelWithLoadScreen(UserdataManager.getCurrentLevel());
+	}
+}

@@ -1,0 +1,147 @@
+// What the UI shows, printed when it changes: the level loaded, each HUD panel shown or hidden (by its Animator's
+// bools, see HudScene) and each visible text's new text, once it has settled (a counting animation prints its end).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public sealed class Display
+    {
+        // Frames a text must keep its value before it is printed.
+        const int SETTLE_FRAMES = 6;
+
+        readonly TextWriter m_out;
+        readonly Dictionary<Text, string> m_printed = new Dictionary<Text, string> ();
+        readonly Dictionary<Text, KeyValuePair<string, int>> m_pending = new Dictionary<Text, KeyValuePair<string, int>> ();
+        readonly Dictionary<GameObject, bool> m_panels = new Dictionary<GameObject, bool> ();
+        // This frame's answers of visible ().
+        readonly Dictionary<GameObject, bool> m_visible = new Dictionary<GameObject, bool> ();
+        GameObject m_hud;
+        GameManager m_level;
+        int m_frame;
+
+        public Display (TextWriter output) { m_out = output; }
+
+        public void print (string line) { m_out.WriteLine (line); }
+
+        public void update ()
+        {
+            m_frame++;
+            GameObject hud = GameObject.Find ("HUD");
+            GameManager level = GameManager.getInstance ();
+            if (hud != null && level != null && level != m_level) {
+                m_level = level;
+                print ("[level] " + level.Level);
+            }
+            if (hud != m_hud) {
+                m_hud = hud;
+                m_printed.Clear ();
+                m_pending.Clear ();
+                m_panels.Clear ();
+            }
+            if (hud == null)
+                return;
+            m_visible.Clear ();
+
+            foreach (Animator animator in hud.GetComponentsInChildren<Animator> ())
+                foreach (Transform child in animator.transform)
+                    panel (child.gameObject);
+            foreach (Animator animator in hud.GetComponentsInChildren<Animator> ())
+                panel (animator.gameObject);
+
+            foreach (Text text in hud.GetComponentsInChildren<Text> ())
+                update (text);
+        }
+
+        // Prints the texts still settling.
+        public void flush ()
+        {
+            m_visible.Clear ();
+            foreach (KeyValuePair<Text, KeyValuePair<string, int>> pending in new List<KeyValuePair<Text, KeyValuePair<string, int>>> (m_pending))
+                if (pending.Key != null && visible (pending.Key.gameObject))
+                    show (pending.Key, pending.Value.Key);
+            m_pending.Clear ();
+        }
+
+        void update (Text text)
+        {
+            if (!visible (text.gameObject)) {
+                m_printed.Remove (text);
+                m_pending.Remove (text);
+                return;
+            }
+            string now = text.text;
+            string printed;
+            if (m_printed.TryGetValue (text, out printed) && printed == now) {
+                m_pending.Remove (text);
+                return;
+            }
+            KeyValuePair<string, int> pending;
+            if (!m_pending.TryGetValue (text, out pending) || pending.Key != now)
+                m_pending[text] = new KeyValuePair<string, int> (now, m_frame);
+            else if (m_frame - pending.Value >= SETTLE_FRAMES) {
+                show (text, now);
+                m_pending.Remove (text);
+            }
+        }
+
+        // An empty text shows nothing, and is not printed.
+        void show (Text text, string now)
+        {
+            m_printed[text] = now;
+            if (now == "")
+                return;
+            GameObject parent = text.transform.parent.gameObject;
+            string name = parent.GetComponent<HUDRelay> () != null ? text.name : parent.name + "/" + text.name;
+            print ("[text] " + name + ": " + now);
+        }
+
+        void panel (GameObject go)
+        {
+            if (!isPanel (go))
+                return;
+            bool now = visible (go), was;
+            bool known = m_panels.TryGetValue (go, out was);
+            if (known && was == now)
+                return;
+            m_panels[go] = now;
+            if (known || now)
+                print ((now ? "[show] " : "[hide] ") + go.name);
+        }
+
+        // Shown by its own Animator's "on" or "hidden", or by its parent's Animator bool of its name.
+        static bool isPanel (GameObject go)
+        {
+            Animator own = go.GetComponent<Animator> ();
+            Animator parent = go.transform.parent != null ? go.transform.parent.GetComponent<Animator> () : null;
+            return has (own, "on") || has (own, "hidden") || has (parent, go.name);
+        }
+
+        bool visible (GameObject go)
+        {
+            bool shown;
+            if (m_visible.TryGetValue (go, out shown))
+                return shown;
+            Transform parent = go.transform.parent;
+            Animator own = go.GetComponent<Animator> ();
+            Animator above = parent != null ? parent.GetComponent<Animator> () : null;
+            shown = go.activeInHierarchy && !(has (own, "on") && !own.GetBool ("on")) && !(has (own, "hidden") && own.GetBool ("hidden"))
+                && !(has (above, go.name) && !above.GetBool (go.name)) && (parent == null || visible (parent.gameObject));
+            m_visible[go] = shown;
+            return shown;
+        }
+
+        static bool has (Animator animator, string parameter)
+        {
+            if (animator == null)
+                return false;
+            foreach (AnimatorControllerParameter p in animator.parameters)
+                if (p.name == parameter && p.type == AnimatorControllerParameterType.Bool)
+                    return true;
+            return false;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The start: the host's scenes and commands, from a first boot on a new device.
+public class HostTests
+{
+    public HostTests()
+    {
+        TestHost.Reset();
+        Launcher.boot();
+    }
+
+    [Fact]
+    public void BootReachesTheFirstLevelWithScorePaperPointsAndWind()
+    {
+        GameManager game = GameManager.getInstance();
+        HUDRelay hud = Object.FindObjectOfType<HUDRelay>();
+
+        Assert.Equal("Cubicle", game.Level);
+        Assert.NotNull(Launcher.readyBall());
+        Assert.Equal("Score: 0", hud.m_current_score_text.text);
+        Assert.Equal("Paper points: 0", hud.m_paper_points_texts[0].text);
+        Assert.Equal("Wind: " + Mathf.Abs(game.Wind).ToString("0.00"), hud.m_wind_indicator_text.text);
+    }
+
+    [Fact]
+    public void TutorialThrowSwipedStraightAtTheBasketIsAHit()
+    {
+        Commands.run("swipe 0 3");
+        Commands.run("wait 2");
+
+        Assert.Equal(1, GameManager.getInstance().m_current_state.score);
+        Assert.Equal("Score: 1", Object.FindObjectOfType<HUDRelay>().m_current_score_text.text);
+        Assert.True(UserdataManager.getPaperPoints() > 0);
+    }
+
+    [Fact]
+    public void ThrowSwipedFarToTheSideIsAMissThatEndsTheStreak()
+    {
+        Commands.run("swipe 0 3");
+        Commands.run("wait 2");
+        Commands.run("swipe 5 0");
+        Commands.run("wait 4");
+
+        GameManager.GameState state = GameManager.getInstance().m_current_state;
+        Assert.Equal(0, state.score);
+        Assert.Equal(1, state.hi_score);
+    }
+}
