@@ -12,6 +12,8 @@ namespace Dalrovik.Platform.Core
         private bool m_registeredToNative;
         private delegate void OnDeepLinkReceivedDelegate(string deepLinkDataJson);
         private delegate void OnApplicationPausedDelegate(int pause);
+        private static OnDeepLinkReceivedDelegate s_onDeepLinkReceived = OnDeepLinkReceivedCallback;
+        private static OnApplicationPausedDelegate s_onApplicationPaused = OnApplicationPausedCallback;
 
         [DllImport("game")]
         private static extern void BFCoreRegisterForDeepLinkReceivedCallback(OnDeepLinkReceivedDelegate callback);
@@ -118,8 +120,8 @@ namespace Dalrovik.Platform.Core
                 // Native code calls these static methods back directly, so they are static and
                 // marked MonoPInvokeCallback to work under AOT builds; they reach listeners
                 // through Instance.
-                BFCoreRegisterForDeepLinkReceivedCallback(OnDeepLinkReceivedCallback);
-                BFCoreRegisterForApplicationPauseCallback(OnApplicationPausedCallback);
+                BFCoreRegisterForDeepLinkReceivedCallback(s_onDeepLinkReceived);
+                BFCoreRegisterForApplicationPauseCallback(s_onApplicationPaused);
                 m_registeredToNative = true;
             }
         }

@@ -1,6 +1,6 @@
 namespace Dalrovik.Platform.Facebook
 {
-    public class PersonExtended
+    public class PersonExtended : Dalrovik.Platform.Social.Person
     {
     }
 }

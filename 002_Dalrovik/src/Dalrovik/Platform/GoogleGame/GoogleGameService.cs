@@ -32,7 +32,7 @@ namespace Dalrovik.Platform.GoogleGame
             // Native code passes this raw handle back on every state change, and the callback
             // recovers the provider from it. The handle must stay allocated for as long as native
             // code may call back.
-            BFGoogleGameRegisterAuthenticationStateChangeCallback(m_nativeServicePtr, (IntPtr)socialServiceProviderHandle, OnAuthenticationStateChangeCallback);
+            BFGoogleGameRegisterAuthenticationStateChangeCallback(m_nativeServicePtr, (IntPtr)socialServiceProviderHandle, s_onAuthenticationStateChange);
         }
 
         public static string ServiceId { get { return "google_game"; } }
@@ -45,6 +45,7 @@ namespace Dalrovik.Platform.GoogleGame
         /// can marshal them. Per-call state travels in the IntPtr handle, not in a closure.
         /// </summary>
         private delegate void OnAuthenticationStateChangeDelegate(IntPtr handle, int authenticationState);
+        private static OnAuthenticationStateChangeDelegate s_onAuthenticationStateChange = OnAuthenticationStateChangeCallback;
         [AOT.MonoPInvokeCallback(typeof(OnAuthenticationStateChangeDelegate))]
         private static void OnAuthenticationStateChangeCallback(IntPtr handle, int authenticationState)
         {

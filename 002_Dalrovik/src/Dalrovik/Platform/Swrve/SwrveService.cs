@@ -19,6 +19,7 @@ namespace Dalrovik.Platform.Swrve
         // the callbacks handed to native code must be static as they are also compiled with IL2CPP
         private delegate void OnResponseDelegate(IntPtr handle, PlatformErrorInternal error);
         private delegate void OnMessageDismissedDelegate(string jsonString);
+        private static OnMessageDismissedDelegate s_onMessageDismissed = OnMessageDismissedCallback;
 
         /// <summary>
         /// Owned by the native side; this class only stores and passes it on, so it must stay valid
@@ -129,7 +130,7 @@ namespace Dalrovik.Platform.Swrve
 				m_sessionStartPreviouslyInvoked = true;
 				// The callback is static, so it finds the instance through the service registry
 				// rather than through this object.
-				BFSwrveRegisterForMessageDismissedCallback(m_nativeServicePtr, OnMessageDismissedCallback);
+				BFSwrveRegisterForMessageDismissedCallback(m_nativeServicePtr, s_onMessageDismissed);
 			}
 		}
 
