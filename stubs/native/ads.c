@@ -1,7 +1,6 @@
 /* Stand-in for the native `game` library: banner and interstitial ads. Banners shown are kept by tag
    and printed; no interstitial is ready unless a test calls stub_ads_set_interstitial_ready. */
 #include "game.h"
-#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -13,7 +12,7 @@ static int banner(const char *tag) {
     for (int i = 0; i < s_nbanners; i++) if (!strcmp(s_banners[i], tag)) return i;
     return -1;
 }
-static void ads_print(const char *what, const char *tag) { printf("[ads] %s %s\n", what, tag); fflush(stdout); }
+static void ads_print(const char *what, const char *tag) { show("[ads] %s %s", what, tag); }
 
 void BFAdsSetTargetsChildren(void *svc, int targetsChildren) { ads_print("targets children:", targetsChildren ? "yes" : "no"); }
 void BFAdsSetBackgroundInterstitialEnabled(void *svc, int enabled) { ads_print("background interstitial:", enabled ? "on" : "off"); }

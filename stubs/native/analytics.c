@@ -1,8 +1,6 @@
 /* Stand-in for the native `game` library: the analytics service and its providers' servers. The
    session, users and events are kept in memory and printed; stub_analytics_* read them back. */
-#define _GNU_SOURCE
 #include "game.h"
-#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -12,13 +10,12 @@ static char **s_lines; static int s_nlines, s_session;
 
 /* Keeps and prints "[analytics<:provider>] head k=v ...". */
 static void keep(const char *provider, const char *head, int n, const char **keys, const char **values) {
-    char *line, *next;
-    if (asprintf(&line, "[analytics%s%s] %s", provider ? ":" : "", provider ? provider : "", head) < 0) return;
-    for (int i = 0; i < n; i++, line = next)
-        if (asprintf(&next, "%s %s%s%s", line, keys[i], values ? "=" : "", values ? values[i] : "") < 0) next = line; else free(line);
+    Buf b = {0};
+    bput(&b, "[analytics%s%s] %s", provider ? ":" : "", provider ? provider : "", head);
+    bkv(&b, n, keys, values);
     s_lines = realloc(s_lines, (s_nlines + 1) * sizeof *s_lines);
-    s_lines[s_nlines++] = line;
-    printf("%s\n", line); fflush(stdout);
+    s_lines[s_nlines++] = b.s;
+    show("%s", b.s);
 }
 
 void BFAnalyticsStartSession(void *svc) { s_session = 1; keep(NULL, "session started", 0, NULL, NULL); }
@@ -39,4 +36,4 @@ void BFAnalyticsSendError(void *svc, const char *provider, const char *name, con
 
 /* Stand-in only: how many lines were kept, and the i-th (malloc'ed, freed by the caller). */
 int stub_analytics_count(void) { return s_nlines; }
-char *stub_analytics_get(int i) { return i >= 0 && i < s_nlines ? strdup(s_lines[i]) : NULL; }
+char *stub_analytics_get(int i) { return i >= 0 && i < s_nlines ? sdup(s_lines[i]) : NULL; }

@@ -1,7 +1,6 @@
 /* Stand-in for the native `game` library: Game Center, which has no signed-in player on this machine.
    Every request answers NotAuthenticated; achievement progress reported is kept locally until reset. */
 #include "game.h"
-#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -10,10 +9,8 @@ typedef struct { char *key; double percent; } Progress;
 static Progress *s_progress; static int s_nprogress;
 
 PlatformErrorInternal *BFGameCenterRequest(void *svc, const char *request) {
-    PlatformErrorInternal *e = malloc(sizeof *e);
-    e->code = GC_NOT_AUTHENTICATED; e->message = strdup("no Game Center player on this machine");
-    printf("[game center] %s: not signed in\n", request); fflush(stdout);
-    return e;
+    show("[game center] %s: not signed in", request);
+    return err_new(GC_NOT_AUTHENTICATED, "no Game Center player on this machine");
 }
 int BFGameCenterIsLoggedIn(void *svc) { return 0; }
 void BFGameCenterSetCompletion(void *svc, double percent, const char *key) {
@@ -28,5 +25,5 @@ double BFGameCenterGetCompletion(void *svc, const char *key) {
 }
 void BFGameCenterResetAllAchievementProgress(void *svc) {
     while (s_nprogress) free(s_progress[--s_nprogress].key);
-    printf("[game center] all achievement progress reset\n"); fflush(stdout);
+    show("[game center] all achievement progress reset");
 }

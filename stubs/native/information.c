@@ -7,14 +7,10 @@
 #include <string.h>
 #include <ctype.h>
 #include <time.h>
-#include <unistd.h>
 #include <ifaddrs.h>
 #include <net/if.h>
 #include <sys/utsname.h>
 
-#ifndef APP_VERSION
-#define APP_VERSION "1.0.0"
-#endif
 #define APP_CODE_VERSION "1"
 enum { INFO_UNAVAILABLE = 2 };   /* InformationResponseCode */
 typedef void (*AdInfoCb)(void *h, PlatformErrorInternal *e, const char *advertisingId);
@@ -87,8 +83,6 @@ void BFInformationGetAdvertisingInformation(void *svc, void *h, AdInfoCb cb) {
     free(ad);
 }
 PlatformErrorInternal *BFInformationGetAdvertisingInformationNow(void *svc, char **advertisingId) {
-    PlatformErrorInternal *e = NULL;
     *advertisingId = advertising_id();
-    if (!*advertisingId) { e = malloc(sizeof *e); e->code = INFO_UNAVAILABLE; e->message = strdup("no advertising id on this machine"); }
-    return e;
+    return *advertisingId ? NULL : err_new(INFO_UNAVAILABLE, "no advertising id on this machine");
 }
