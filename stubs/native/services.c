@@ -6,7 +6,7 @@
 static const char *s_ids[] = {
     "platform_ui", "google_game", "google_video_ads", "iap", "localytics", "swrve", "notification", "http",
     "twitter", "kochava", "hockeyapp", "error_reporting", "friend_photo_cache", "friend_scores_cache",
-    "social_person_cache", "information", "ads", "analytics", "game_center"
+    "social_person_cache", "information", "ads", "analytics", "game_center", "facebook"
 };
 
 void *BFCoreGetService(const char *serviceId) {

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Dalrovik.Platform.Core;
 using Dalrovik.Platform.ErrorReporting;
 using Dalrovik.Platform.Facebook;
+using Dalrovik.Platform.GameCenter;
 using Dalrovik.Platform.GoogleGame;
 using Dalrovik.Platform.HockeyApp;
 using Dalrovik.Platform.Http;
@@ -23,9 +24,6 @@ using Xunit;
 
 public class LibraryServicesTests
 {
-    // Most native entry points ignore the service pointer; any non-zero one will do.
-    private static readonly IntPtr Svc = new IntPtr(1);
-
     [DllImport("game")] private static extern void stub_core_send_deep_link(string json);
     [DllImport("game")] private static extern void stub_core_send_pause(int pause);
     [DllImport("game")] private static extern int stub_events_count();
@@ -37,10 +35,15 @@ public class LibraryServicesTests
         return Enumerable.Range(0, stub_events_count()).Select(stub_events_get).ToList();
     }
 
-    private static GoogleGameService SignedInGoogleGame()
+    private static T Service<T>() where T : class
     {
-        var googleGame = new GoogleGameService(Svc);
-        ServiceRegistry.Register<IGoogleGameService>(googleGame);
+        Platform.Start();
+        return ServiceRegistry.GetService<T>();
+    }
+
+    private static IGoogleGameService SignedInGoogleGame()
+    {
+        var googleGame = Service<IGoogleGameService>();
         Assert.Null(googleGame.Login(true).Error);
         return googleGame;
     }
@@ -48,7 +51,7 @@ public class LibraryServicesTests
     [Fact]
     public void LocalNotificationsAreScheduledListedAndCancelled()
     {
-        var notifications = new NotificationService(Svc);
+        var notifications = Service<INotificationService>();
         Assert.Null(notifications.RegisterForNotifications(NotificationRegistrationType.Local).Error);
         Assert.True(notifications.UserAllowsLocalNotifications());
         var description = new LocalNotificationDescription { Action = "play", Message = "Your paper is waiting", BadgeCount = 1, Category = "reminder" };
@@ -67,7 +70,7 @@ public class LibraryServicesTests
     [Fact]
     public void WithoutPushTheRemoteRegistrationFailsAndThereIsNoToken()
     {
-        var notifications = new NotificationService(Svc);
+        var notifications = Service<INotificationService>();
 
         Assert.Equal(NotificationResponseCode.RemoteNotificationsUnavailable, notifications.RegisterForNotifications(NotificationRegistrationType.LocalAndRemote).Error.Code);
         Assert.Null(notifications.GetPushToken());
@@ -113,7 +116,7 @@ public class LibraryServicesTests
     {
         string url = "http://127.0.0.1:" + FreePort() + "/";
         HttpListener server = StartServer(url);
-        var http = new HttpService(Svc);
+        var http = Service<IHttpService>();
 
         HttpResponse got;
         Assert.Null(http.SynchronousGet(out got, url + "echo", new Dictionary<string, string> { { "X-Player", "ann" } }, new Dictionary<string, string> { { "level", "3" } }));
@@ -131,7 +134,7 @@ public class LibraryServicesTests
     public void AnHttpRequestToAClosedPortFailsWithCannotConnect()
     {
         HttpResponse got;
-        PlatformError<HttpResponseCode> error = new HttpService(Svc).SynchronousGet(out got, "http://127.0.0.1:" + FreePort() + "/", null, null);
+        PlatformError<HttpResponseCode> error = Service<IHttpService>().SynchronousGet(out got, "http://127.0.0.1:" + FreePort() + "/", null, null);
 
         Assert.Equal(HttpResponseCode.CannotConnectToHost, error.Code);
         Assert.Null(got);
@@ -140,7 +143,7 @@ public class LibraryServicesTests
     [Fact]
     public void ATweetIsHandedToTheNativeLayer()
     {
-        var twitter = new TwitterService(Svc);
+        var twitter = Service<ITwitterService>();
         stub_events_clear();
 
         Assert.True(twitter.CanTweet());
@@ -153,7 +156,7 @@ public class LibraryServicesTests
     [Fact]
     public void KochavaEventsAreHandedToTheNativeLayer()
     {
-        var kochava = new KochavaService(Svc);
+        var kochava = Service<IKochavaService>();
         stub_events_clear();
 
         kochava.SendEvent("level_complete", "3");
@@ -167,7 +170,7 @@ public class LibraryServicesTests
     [Fact]
     public void HockeyAppCrashesAreHandedToTheNativeLayer()
     {
-        var hockeyApp = new HockeyAppService(Svc);
+        var hockeyApp = Service<IHockeyAppService>();
         stub_events_clear();
 
         hockeyApp.ForcePlatformCrash();
@@ -183,7 +186,7 @@ public class LibraryServicesTests
         attributes.Add("item", "coins");
         stub_events_clear();
 
-        new LocalyticsService(Svc).SendRevenueEvent(attributes, 4.5f);
+        Service<ILocalyticsService>().SendRevenueEvent(attributes, 4.5f);
 
         Assert.Equal("[localytics] revenue 4.5 item=coins", Events().Single());
     }
@@ -198,9 +201,7 @@ public class LibraryServicesTests
     [Fact]
     public void AnExceptionReportIsSentThroughTheErrorReportingService()
     {
-        var errorReporting = new ErrorReportingService(Svc);
-        errorReporting.RegisterDataProvider(new LevelData());
-        ServiceRegistry.Register<IErrorReportingService>(errorReporting);
+        Service<IErrorReportingService>().RegisterDataProvider(new LevelData());
         SignedInGoogleGame();
         ExceptionReport report;
         try { throw new InvalidOperationException("no ball"); }
@@ -215,6 +216,7 @@ public class LibraryServicesTests
         Assert.Equal("no ball", (string)json["exception_message"]);
         Assert.NotEmpty(json["exception_frames"]);
         Assert.Equal("gg", (string)json["client"]["active_social_services"][0]);
+        Assert.False(string.IsNullOrEmpty((string)json["client"]["os_name"]));
         Assert.Equal(3, (int)json["product_data"]["game"]["level"]);
         Assert.NotEmpty((string)json["product_data"]["game"]["compressed"]["log"]);
         Assert.Contains("uuid=" + (string)json["uuid"], sent);
@@ -223,9 +225,9 @@ public class LibraryServicesTests
     [Fact]
     public void ThePostedScoreIsFoundInTheScoreCacheAfterARefresh()
     {
-        GoogleGameService googleGame = SignedInGoogleGame();
+        IGoogleGameService googleGame = SignedInGoogleGame();
         Assert.Null(googleGame.PostScore(1200, "cache_board").Error);
-        var scores = new ScoreCacheService(Svc);
+        var scores = Service<IScoreCacheService>();
 
         Assert.Null(scores.RefreshScoresForProvider("google_game", "cache_board").Error);
 
@@ -238,8 +240,8 @@ public class LibraryServicesTests
     [Fact]
     public void TheRefreshedPlayerIsFoundAndCountedInThePersonCache()
     {
-        GoogleGameService googleGame = SignedInGoogleGame();
-        var persons = new SocialPersonCacheService(Svc);
+        IGoogleGameService googleGame = SignedInGoogleGame();
+        var persons = Service<ISocialPersonCacheService>();
         persons.ActivateProvider("google_game");
         string me = googleGame.GetMe().PersonId;
 
@@ -257,7 +259,7 @@ public class LibraryServicesTests
     [Fact]
     public void ThePhotoCacheListsItsProviderAndRejectsAnUnknownOne()
     {
-        var photos = new PhotoCacheService(Svc);
+        var photos = Service<IPhotoCacheService>();
 
         Assert.Equal(new List<string> { "google_game" }, photos.GetProviders());
         Assert.True(photos.IsValidProvider("google_game"));
@@ -270,8 +272,7 @@ public class LibraryServicesTests
     [Fact]
     public void TheGoogleGameProviderFollowsLoginAndLogout()
     {
-        var googleGame = new GoogleGameService(Svc);
-        ServiceRegistry.Register<IGoogleGameService>(googleGame);
+        var googleGame = Service<IGoogleGameService>();
         ISocialServiceProvider provider = googleGame.GetSocialServiceProvider();
         googleGame.Logout();
         var states = new List<SocialServiceState>();
@@ -290,15 +291,26 @@ public class LibraryServicesTests
     }
 
     [Fact]
+    public void TheGameCenterProviderReportsNoSignedInPlayer()
+    {
+        ISocialServiceProvider provider = Service<IGameCenterService>().GetSocialServiceProvider();
+
+        Assert.Equal("gc", provider.AssociatedServiceIdShort);
+        Assert.False(provider.IsAuthenticated);
+        Assert.Null(provider.UserId);
+        Assert.Null(provider.UserAlias);
+    }
+
+    [Fact]
     public void FacebookIsSignedOutUntilLoginThenKeepsTheScoreAndTheProviderFollows()
     {
-        var facebook = new FacebookService(Svc);
-        ServiceRegistry.Register<IFacebookService>(facebook);
+        var facebook = Service<IFacebookService>();
         ISocialServiceProvider provider = facebook.GetSocialServiceProvider();
         var states = new List<SocialServiceState>();
         provider.AuthenticationStateChanged += (sender, state) => states.Add(state);
         string token;
         Assert.False(provider.IsAuthenticated);
+        Assert.Null(provider.UserId);
         Assert.False(facebook.GetAccessToken(out token));
         Assert.Equal(FacebookResponseCode.NotAuthenticated, facebook.PostScore(10).Error.Code);
 

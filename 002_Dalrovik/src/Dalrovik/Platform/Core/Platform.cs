@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using Dalrovik.Platform.Ads;
 using Dalrovik.Platform.Analytics;
 using Dalrovik.Platform.ErrorReporting;
+using Dalrovik.Platform.Facebook;
 using Dalrovik.Platform.GameCenter;
 using Dalrovik.Platform.GoogleGame;
 using Dalrovik.Platform.GoogleVideoAds;
@@ -54,6 +55,7 @@ namespace Dalrovik.Platform.Core
             ServiceRegistry.Register<IPhotoCacheService>(new PhotoCacheService(BFCoreGetService(PhotoCacheService.ServiceId)));
             ServiceRegistry.Register<IScoreCacheService>(new ScoreCacheService(BFCoreGetService(ScoreCacheService.ServiceId)));
             ServiceRegistry.Register<ISocialPersonCacheService>(new SocialPersonCacheService(BFCoreGetService(SocialPersonCacheService.ServiceId)));
+            ServiceRegistry.Register<IFacebookService>(new FacebookService(BFCoreGetService(FacebookService.ServiceId)));
             s_started = true;
         }
     }
