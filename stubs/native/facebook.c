@@ -23,6 +23,7 @@ static void sign(int in) {
     if (s_auth) s_auth(s_auth_h, in ? 0 : 1);
 }
 void BFFacebookRegisterAuthenticationStateChangeCallback(void *svc, void *h, AuthCb cb) { s_auth_h = h; s_auth = cb; }
+int fb_logged_in(void) { return s_token != NULL; }
 int BFFacebookIsLoggedIn(void *svc) { return s_token != NULL; }
 void BFFacebookLogin(void *svc, void *h, RespCb cb, int silent) { sign(1); cb(h, NULL); }
 void BFFacebookLogout(void *svc) { sign(0); }

@@ -43,5 +43,6 @@ void json_each(const char *js, void (*fn)(void *ctx, int obj, const char *key, c
 
 /* Sign-in state shared by the social services and error reports. */
 int gg_logged_in(void);
+int fb_logged_in(void);
 #pragma GCC visibility pop
 #endif

@@ -20,9 +20,9 @@ static void sign(int in) {
     show("[game services] %s %s", user_name(), in ? "signed in" : "signed out");
     if (s_auth) s_auth(s_auth_h, in ? 0 : 1);
 }
-static void person(Buf *b, int typed) {
-    bput(b, typed ? "{\"$type\":\"gg\",\"1\":" : "{\"1\":"); bstr(b, device_id());
-    bput(b, ",\"2\":"); bstr(b, user_name()); bput(b, ",\"3\":\"" PROVIDER "\"}");
+static void person(Buf *b, const char *type, const char *alias, const char *provider) {
+    bput(b, "{"); if (type) bput(b, "\"$type\":\"%s\",", type);
+    bput(b, "\"1\":"); bstr(b, device_id()); bput(b, ",\"2\":"); bstr(b, alias); bput(b, ",\"3\":"); bstr(b, provider); bput(b, "}");
 }
 void BFGoogleGameRegisterAuthenticationStateChangeCallback(void *svc, void *h, AuthCb cb) { s_auth_h = h; s_auth = cb; }
 int BFGoogleGameIsLoggedIn(void *svc) { return s_in; }
@@ -30,7 +30,7 @@ void BFGoogleGameLogin(void *svc, void *h, RespCb cb, int silent) { sign(1); cb(
 void BFGoogleGameLogout(void *svc) { sign(0); }
 void BFGoogleGameGetMe(void *svc, void *h, BytesCb cb) {
     Buf b = {0};
-    if (s_in) person(&b, 0); else bput(&b, "");
+    if (s_in) person(&b, NULL, user_name(), PROVIDER); else bput(&b, "");
     bcb(&b, h, cb);
 }
 
@@ -111,26 +111,40 @@ void BFGoogleGameLoadAchievements(void *svc, void *h, ListCb cb) {
     cb(h, NULL, (int32_t)b.n, b.s); free(b.s);
 }
 
-/* ---- photo cache: the provider has no photos (PhotoCacheResponseCode 1 InvalidProvider, 3 RefreshPhotoFailed) ---- */
+/* ---- the photo and person caches' providers: each one's local player, while signed in ---- */
+#define NPROV 2
+static const struct { const char *id, *type; int (*in)(void); } s_prov[NPROV] = { { PROVIDER, "gg", gg_logged_in }, { "facebook", "fb", fb_logged_in } };
+static const char *s_providers[NPROV] = { PROVIDER, "facebook" };
+static int prov(const char *p) { for (int i = 0; i < NPROV; i++) if (p && !strcmp(p, s_prov[i].id)) return i; return -1; }
 static int valid(const char *p) { return p && !strcmp(p, PROVIDER); }
-static const char *s_providers[] = { PROVIDER };
-int BFPhotoCacheIsValidProvider(void *svc, const char *provider) { return valid(provider); }
-int BFPhotoCacheGetProviders(void *svc, void *h, NamesCb cb) { cb(h, 1, s_providers); return 1; }
-void BFPhotoCacheClearCache(void *svc) {}
-void BFPhotoCacheClearCacheForProvider(void *svc, const char *provider) {}
-void BFPhotoCacheRefreshAllPhotos(void *svc, void *h, RespCb cb) { cb(h, NULL); }
+
+/* ---- photo cache: a refresh keeps a blank placeholder (a 1x1 PNG) for each signed-in local player
+   (PhotoCacheResponseCode 1 InvalidProvider, 3 RefreshPhotoFailed) ---- */
+static const uint8_t s_blank[] = {
+    0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0x00, 0x00, 0x00, 0x0D, 0x49, 0x48, 0x44, 0x52, 0x00, 0x00, 0x00, 0x01,
+    0x00, 0x00, 0x00, 0x01, 0x08, 0x06, 0x00, 0x00, 0x00, 0x1F, 0x15, 0xC4, 0x89, 0x00, 0x00, 0x00, 0x0A, 0x49, 0x44, 0x41,
+    0x54, 0x78, 0x9C, 0x63, 0x00, 0x01, 0x00, 0x00, 0x05, 0x00, 0x01, 0x0D, 0x0A, 0x2D, 0xB4, 0x00, 0x00, 0x00, 0x00, 0x49,
+    0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82 };
+static int s_photo[NPROV];
+static int keep_photo(int i) { if (s_prov[i].in()) s_photo[i] = 1; return s_photo[i]; }
+int BFPhotoCacheIsValidProvider(void *svc, const char *provider) { return prov(provider) >= 0; }
+int BFPhotoCacheGetProviders(void *svc, void *h, NamesCb cb) { cb(h, NPROV, s_providers); return NPROV; }
+void BFPhotoCacheClearCache(void *svc) { memset(s_photo, 0, sizeof s_photo); }
+void BFPhotoCacheClearCacheForProvider(void *svc, const char *provider) { int i = prov(provider); if (i >= 0) s_photo[i] = 0; }
+void BFPhotoCacheRefreshAllPhotos(void *svc, void *h, RespCb cb) { for (int i = 0; i < NPROV; i++) keep_photo(i); cb(h, NULL); }
 void BFPhotoCacheRefreshPhotosForProvider(void *svc, void *h, RespCb cb, const char *provider) {
-    PlatformErrorInternal e;
-    cb(h, valid(provider) ? NULL : err_at(&e, 1, "invalid provider"));
+    PlatformErrorInternal e; int i = prov(provider);
+    if (i >= 0) keep_photo(i);
+    cb(h, i >= 0 ? NULL : err_at(&e, 1, "invalid provider"));
 }
-void BFPhotoCacheRefreshPhoto(void *svc, void *h, PhotoCb cb, const char *person, int size, const char *provider) {
-    PlatformErrorInternal e;
-    cb(h, valid(provider) ? err_at(&e, 3, "no photo") : err_at(&e, 1, "invalid provider"), person, provider, 0, NULL);
+static void photo(void *h, PhotoCb cb, const char *person, const char *provider, int refresh) {
+    PlatformErrorInternal e; int i = prov(provider);
+    int has = i >= 0 && person && !strcmp(person, device_id()) && (refresh ? keep_photo(i) : s_photo[i]);
+    cb(h, i < 0 ? err_at(&e, 1, "invalid provider") : refresh && !has ? err_at(&e, 3, "no photo") : NULL,
+       person, provider, has ? (int32_t)sizeof s_blank : 0, has ? s_blank : NULL);
 }
-void BFPhotoCacheGetPhoto(void *svc, void *h, PhotoCb cb, const char *person, int size, const char *provider) {
-    PlatformErrorInternal e;
-    cb(h, valid(provider) ? NULL : err_at(&e, 1, "invalid provider"), person, provider, 0, NULL);
-}
+void BFPhotoCacheRefreshPhoto(void *svc, void *h, PhotoCb cb, const char *person, int size, const char *provider) { photo(h, cb, person, provider, 1); }
+void BFPhotoCacheGetPhoto(void *svc, void *h, PhotoCb cb, const char *person, int size, const char *provider) { photo(h, cb, person, provider, 0); }
 
 /* ---- friend scores cache: filled from the provider's leaderboard on refresh ---- */
 typedef struct { char *key; Buf json; } Cached;
@@ -153,51 +167,81 @@ void BFScoreCacheGetScores(void *svc, void *h, BytesCb cb, const char *provider,
     cb(h, 0, NULL);
 }
 
-/* ---- person cache: the provider's local player, cached on refresh (SocialPersonCacheResponseCode 2 = Failed) ---- */
-static int s_active, s_cached_me, s_token;
-void BFSocialPersonCacheClearAllOwnerCaches(void *svc) { s_cached_me = 0; }
-void BFSocialPersonCacheClearAllOwnerCachesForProvider(void *svc, const char *provider) { if (valid(provider)) s_cached_me = 0; }
-void BFSocialPersonCacheClear(void *svc) { s_cached_me = 0; }
-void BFSocialPersonCacheClearForProvider(void *svc, const char *provider) { if (valid(provider)) s_cached_me = 0; }
-void BFSocialPersonCacheActivateProvider(void *svc, const char *provider) { if (valid(provider)) s_active = 1; }
-void BFSocialPersonCacheDeactivateProvider(void *svc, const char *provider) { if (valid(provider)) s_active = 0; }
-int BFSocialPersonCacheGetActiveProviders(void *svc, void *h, NamesCb cb) { cb(h, s_active, s_providers); return s_active; }
-int BFSocialPersonCacheGetProviders(void *svc, void *h, NamesCb cb) { cb(h, 1, s_providers); return 1; }
-static void refresh(void *h, ListCb cb, const char *provider) {
-    PlatformErrorInternal e; Buf b = {0};
-    if (!valid(provider) || !s_in) { cb(h, err_at(&e, 2, valid(provider) ? "not logged in" : "invalid provider"), 0, NULL); return; }
-    s_cached_me = 1; s_token++;
-    bput(&b, "["); person(&b, 1); bput(&b, "]");
-    cb(h, NULL, (int32_t)b.n, b.s); free(b.s);
+/* ---- person cache: each provider's local player, who owns that provider's cache, kept on refresh
+   (SocialPersonCacheResponseCode 2 = Failed); sorted queries order by alias, then provider ---- */
+static int s_active[NPROV], s_token[NPROV]; static char *s_alias[NPROV];   /* NULL: not cached */
+static void drop(int i) { if (i >= 0) { free(s_alias[i]); s_alias[i] = NULL; } }
+static void drop_all(void) { for (int i = 0; i < NPROV; i++) drop(i); }
+void BFSocialPersonCacheClearAllOwnerCaches(void *svc) { drop_all(); }
+void BFSocialPersonCacheClearAllOwnerCachesForProvider(void *svc, const char *provider) { drop(prov(provider)); }
+void BFSocialPersonCacheClear(void *svc) { drop_all(); }
+void BFSocialPersonCacheClearForProvider(void *svc, const char *provider) { drop(prov(provider)); }
+void BFSocialPersonCacheActivateProvider(void *svc, const char *provider) { int i = prov(provider); if (i >= 0) s_active[i] = 1; }
+void BFSocialPersonCacheDeactivateProvider(void *svc, const char *provider) { int i = prov(provider); if (i >= 0) s_active[i] = 0; }
+int BFSocialPersonCacheGetActiveProviders(void *svc, void *h, NamesCb cb) {
+    const char *names[NPROV]; int n = 0;
+    for (int i = 0; i < NPROV; i++) if (s_active[i]) names[n++] = s_prov[i].id;
+    cb(h, n, names); return n;
+}
+int BFSocialPersonCacheGetProviders(void *svc, void *h, NamesCb cb) { cb(h, NPROV, s_providers); return NPROV; }
+static void cached(Buf *b, int i) { person(b, s_prov[i].type, s_alias[i], s_prov[i].id); bput(b, ","); }
+static int refresh(Buf *b, int i) {
+    if (!s_prov[i].in()) return 0;
+    drop(i); s_alias[i] = sdup(user_name()); s_token[i]++;
+    cached(b, i); return 1;
+}
+static void refreshed(void *h, ListCb cb, Buf *b, const char *fail) {
+    PlatformErrorInternal e;
+    bend(b); bput(b, "]");
+    cb(h, fail ? err_at(&e, 2, fail) : NULL, (int32_t)b->n, b->s); free(b->s);
 }
 void BFSocialPersonCacheRefresh(void *svc, void *h, ListCb cb) {
-    if (s_active) refresh(h, cb, PROVIDER); else cb(h, NULL, 0, NULL);
+    Buf b = {0}; const char *fail = NULL; bput(&b, "[");
+    for (int i = 0; i < NPROV; i++) if (s_active[i] && !refresh(&b, i)) fail = "not logged in";
+    refreshed(h, cb, &b, fail);
 }
-void BFSocialPersonCacheRefreshForProvider(void *svc, void *h, ListCb cb, const char *provider) { refresh(h, cb, provider); }
-/* The cache holds at most the local player, who owns it; NULL arguments match anything. */
-static int match(const char *owner, const char *id, const char *provider) {
-    return s_cached_me && (!owner || !strcmp(owner, device_id())) && (!id || !strcmp(id, device_id())) && (!provider || valid(provider));
+void BFSocialPersonCacheRefreshForProvider(void *svc, void *h, ListCb cb, const char *provider) {
+    Buf b = {0}; int i = prov(provider); bput(&b, "[");
+    refreshed(h, cb, &b, i < 0 ? "invalid provider" : refresh(&b, i) ? NULL : "not logged in");
 }
-static void query(void *h, BytesCb cb, const char *owner, const char *id, const char *provider) {
-    Buf b = {0}; bput(&b, "[");
-    if (match(owner, id, provider)) person(&b, 1);
-    bput(&b, "]"); bcb(&b, h, cb);
+/* Each cached person is its provider's local player, the owner; NULL arguments match anything. */
+static int match(int i, const char *owner, const char *id, const char *provider) {
+    return s_alias[i] && (!owner || !strcmp(owner, device_id())) && (!id || !strcmp(id, device_id())) && (!provider || !strcmp(provider, s_prov[i].id));
 }
-void BFSocialPersonCacheQueryAll(void *svc, void *h, BytesCb cb, int sort) { query(h, cb, NULL, NULL, NULL); }
-void BFSocialPersonCacheQueryAllForOwner(void *svc, void *h, BytesCb cb, const char *owner, int sort) { query(h, cb, owner, NULL, NULL); }
-void BFSocialPersonCacheQueryById(void *svc, void *h, BytesCb cb, const char *id, int sort) { query(h, cb, NULL, id, NULL); }
-void BFSocialPersonCacheQueryByIdForOwner(void *svc, void *h, BytesCb cb, const char *owner, const char *id, int sort) { query(h, cb, owner, id, NULL); }
-void BFSocialPersonCacheQueryByIdAndProvider(void *svc, void *h, BytesCb cb, const char *id, const char *provider, int sort) { query(h, cb, NULL, id, provider); }
-void BFSocialPersonCacheQueryByIdAndProviderAndOwner(void *svc, void *h, BytesCb cb, const char *owner, const char *id, const char *provider, int sort) { query(h, cb, owner, id, provider); }
-void BFSocialPersonCacheQueryAllForProvider(void *svc, void *h, BytesCb cb, const char *provider, int sort) { query(h, cb, NULL, NULL, provider); }
-void BFSocialPersonCacheQueryAllForProviderAndOwner(void *svc, void *h, BytesCb cb, const char *owner, const char *provider, int sort) { query(h, cb, owner, NULL, provider); }
-void BFSocialPersonCacheQueryOwners(void *svc, void *h, BytesCb cb, int sort) { query(h, cb, NULL, NULL, NULL); }
-void BFSocialPersonCacheQueryOwnersForProvider(void *svc, void *h, BytesCb cb, const char *provider, int sort) { query(h, cb, NULL, NULL, provider); }
-int BFSocialPersonCacheGetProviderRefreshToken(void *svc, const char *provider) { return valid(provider) ? s_token : 0; }
-int64_t BFSocialPersonCacheGetNumberCachedPersonsForOwnerAndProvider(void *svc, const char *owner, const char *provider) { return match(owner, NULL, provider); }
-int64_t BFSocialPersonCacheGetNumberCachedPersonsForProvider(void *svc, const char *provider) { return match(NULL, NULL, provider); }
-int64_t BFSocialPersonCacheGetNumberCachedPersonsForOwner(void *svc, const char *owner) { return match(owner, NULL, NULL); }
-int64_t BFSocialPersonCacheGetNumberCachedPersons(void *svc) { return match(NULL, NULL, NULL); }
+static int s_sort;   /* SocialPersonCacheQuerySortOptions: 0 None (cache order), 1 Ascending, 2 Descending */
+static int by_alias(const void *a, const void *b) {
+    int i = *(const int *)a, j = *(const int *)b, c = strcmp(s_alias[i], s_alias[j]);
+    if (!c) c = strcmp(s_prov[i].id, s_prov[j].id);
+    return s_sort == 2 ? -c : c;
+}
+static void query(void *h, BytesCb cb, const char *owner, const char *id, const char *provider, int sort) {
+    int found[NPROV], n = 0; Buf b = {0};
+    for (int i = 0; i < NPROV; i++) if (match(i, owner, id, provider)) found[n++] = i;
+    if (sort) { s_sort = sort; qsort(found, n, sizeof *found, by_alias); }
+    bput(&b, "[");
+    for (int k = 0; k < n; k++) cached(&b, found[k]);
+    bend(&b); bput(&b, "]"); bcb(&b, h, cb);
+}
+static int64_t count(const char *owner, const char *provider) {
+    int64_t n = 0;
+    for (int i = 0; i < NPROV; i++) n += match(i, owner, NULL, provider);
+    return n;
+}
+void BFSocialPersonCacheQueryAll(void *svc, void *h, BytesCb cb, int sort) { query(h, cb, NULL, NULL, NULL, sort); }
+void BFSocialPersonCacheQueryAllForOwner(void *svc, void *h, BytesCb cb, const char *owner, int sort) { query(h, cb, owner, NULL, NULL, sort); }
+void BFSocialPersonCacheQueryById(void *svc, void *h, BytesCb cb, const char *id, int sort) { query(h, cb, NULL, id, NULL, sort); }
+void BFSocialPersonCacheQueryByIdForOwner(void *svc, void *h, BytesCb cb, const char *owner, const char *id, int sort) { query(h, cb, owner, id, NULL, sort); }
+void BFSocialPersonCacheQueryByIdAndProvider(void *svc, void *h, BytesCb cb, const char *id, const char *provider, int sort) { query(h, cb, NULL, id, provider, sort); }
+void BFSocialPersonCacheQueryByIdAndProviderAndOwner(void *svc, void *h, BytesCb cb, const char *owner, const char *id, const char *provider, int sort) { query(h, cb, owner, id, provider, sort); }
+void BFSocialPersonCacheQueryAllForProvider(void *svc, void *h, BytesCb cb, const char *provider, int sort) { query(h, cb, NULL, NULL, provider, sort); }
+void BFSocialPersonCacheQueryAllForProviderAndOwner(void *svc, void *h, BytesCb cb, const char *owner, const char *provider, int sort) { query(h, cb, owner, NULL, provider, sort); }
+void BFSocialPersonCacheQueryOwners(void *svc, void *h, BytesCb cb, int sort) { query(h, cb, NULL, NULL, NULL, sort); }
+void BFSocialPersonCacheQueryOwnersForProvider(void *svc, void *h, BytesCb cb, const char *provider, int sort) { query(h, cb, NULL, NULL, provider, sort); }
+int BFSocialPersonCacheGetProviderRefreshToken(void *svc, const char *provider) { int i = prov(provider); return i >= 0 ? s_token[i] : 0; }
+int64_t BFSocialPersonCacheGetNumberCachedPersonsForOwnerAndProvider(void *svc, const char *owner, const char *provider) { return count(owner, provider); }
+int64_t BFSocialPersonCacheGetNumberCachedPersonsForProvider(void *svc, const char *provider) { return count(NULL, provider); }
+int64_t BFSocialPersonCacheGetNumberCachedPersonsForOwner(void *svc, const char *owner) { return count(owner, NULL); }
+int64_t BFSocialPersonCacheGetNumberCachedPersons(void *svc) { return count(NULL, NULL); }
 
 /* ---- tweets: kept as events ---- */
 int BFTwitterCanTweet(void *svc) { return 1; }

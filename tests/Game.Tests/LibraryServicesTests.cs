@@ -238,35 +238,45 @@ public class LibraryServicesTests
     }
 
     [Fact]
-    public void TheRefreshedPlayerIsFoundAndCountedInThePersonCache()
+    public void BothSignedInPlayersAreCachedSortedByTheOptionAndCountedPerProvider()
     {
         IGoogleGameService googleGame = SignedInGoogleGame();
+        var facebook = Service<IFacebookService>();
+        Assert.Null(facebook.Login(true).Error);
         var persons = Service<ISocialPersonCacheService>();
         persons.ActivateProvider("google_game");
+        persons.ActivateProvider("facebook");
         string me = googleGame.GetMe().PersonId;
 
         Assert.Null(persons.Refresh().Error);
+        facebook.Logout();
 
-        Dalrovik.Platform.Social.Person found = persons.QueryByIdAndProvider(me, "google_game", SocialPersonCacheQuerySortOptions.Ascending).Single();
-        Assert.IsType<Dalrovik.Platform.GoogleGame.Person>(found);
-        Assert.Equal(me, persons.QueryOwners(SocialPersonCacheQuerySortOptions.Descending).Single().PersonId);
-        Assert.Equal(1, persons.GetNumberCachedPersonsForOwnerAndProvider(me, "google_game"));
+        Assert.Equal(new[] { "facebook", "google_game" }, persons.QueryAll(SocialPersonCacheQuerySortOptions.Ascending).Select(p => p.ProviderId));
+        Assert.Equal(new[] { "google_game", "facebook" }, persons.QueryOwners(SocialPersonCacheQuerySortOptions.Descending).Select(p => p.ProviderId));
+        Assert.IsType<Dalrovik.Platform.GoogleGame.Person>(persons.QueryByIdAndProvider(me, "google_game", SocialPersonCacheQuerySortOptions.None).Single());
+        Assert.Equal(1, persons.GetNumberCachedPersonsForOwnerAndProvider(me, "facebook"));
+        Assert.Equal(2, persons.GetNumberCachedPersonsForOwner(me));
+        persons.ClearAllOwnerCaches("facebook");
+        Assert.Equal(0, persons.GetNumberCachedPersonsForProvider("facebook"));
         persons.Clear();
         Assert.Equal(0, persons.GetNumberCachedPersons());
-        Assert.Empty(persons.QueryAll(SocialPersonCacheQuerySortOptions.None));
     }
 
     [Fact]
-    public void ThePhotoCacheListsItsProviderAndRejectsAnUnknownOne()
+    public void ThePlayersPhotoIsFoundInThePhotoCacheAfterARefresh()
     {
+        IGoogleGameService googleGame = SignedInGoogleGame();
         var photos = Service<IPhotoCacheService>();
+        string me = googleGame.GetMe().PersonId;
 
-        Assert.Equal(new List<string> { "google_game" }, photos.GetProviders());
-        Assert.True(photos.IsValidProvider("google_game"));
-        var cached = photos.GetPhoto("someone", PhotoSize.Small, "google_game");
-        Assert.Null(cached.Error);
-        Assert.Null(cached.Value);
-        Assert.Equal(PhotoCacheResponseCode.InvalidProvider, photos.GetPhoto("someone", PhotoSize.Small, "nowhere").Error.Code);
+        Assert.Null(photos.RefreshPhotosForProvider("google_game").Error);
+
+        Photo photo = photos.GetPhoto(me, PhotoSize.Small, "google_game").Value;
+        Assert.Equal(me, photo.PersonId);
+        Assert.NotEmpty(photo.Data);
+        photos.ClearCache("google_game");
+        Assert.Null(photos.GetPhoto(me, PhotoSize.Small, "google_game").Value);
+        Assert.Equal(PhotoCacheResponseCode.InvalidProvider, photos.GetPhoto(me, PhotoSize.Small, "nowhere").Error.Code);
     }
 
     [Fact]

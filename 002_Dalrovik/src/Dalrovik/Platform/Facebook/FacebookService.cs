@@ -23,6 +23,9 @@ namespace Dalrovik.Platform.Facebook
         {
             m_nativeServicePtr = nativeServicePtr;
 
+            // Maps the key "fb" (ServiceIdentifierShort) to PersonExtended for cached persons.
+            SerializedTypeBinder.RegisterType("fb", typeof(PersonExtended));
+
             // Native code passes this never-freed handle back on every login state change.
             GCHandle socialServiceProviderHandle = GCHandle.Alloc(m_socialServiceProvider);
             BFFacebookRegisterAuthenticationStateChangeCallback(m_nativeServicePtr, (IntPtr)socialServiceProviderHandle, s_onAuthenticationStateChange);
