@@ -46,11 +46,18 @@ namespace Host
                 return;
             m_visible.Clear ();
 
-            foreach (Animator animator in hud.GetComponentsInChildren<Animator> ())
-                foreach (Transform child in animator.transform)
-                    panel (child.gameObject);
-            foreach (Animator animator in hud.GetComponentsInChildren<Animator> ())
-                panel (animator.gameObject);
+            // Parents before children; a panel no longer active (or gone) is hidden.
+            HashSet<GameObject> seen = new HashSet<GameObject> ();
+            foreach (Transform t in hud.GetComponentsInChildren<Transform> ()) {
+                seen.Add (t.gameObject);
+                panel (t.gameObject);
+            }
+            foreach (GameObject go in new List<GameObject> (m_panels.Keys))
+                if (!seen.Contains (go)) {
+                    if (m_panels[go])
+                        print ("[hide] " + go.name);
+                    m_panels.Remove (go);
+                }
 
             foreach (Text text in hud.GetComponentsInChildren<Text> ())
                 update (text);
