@@ -1,6 +1,5 @@
 // What the UI shows, printed when it changes: the level loaded, each HUD panel shown or hidden (by its Animator's
 // bools, see HudScene) and each visible text's new text, once it has settled (a counting animation prints its end).
-using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
