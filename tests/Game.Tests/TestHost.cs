@@ -34,6 +34,12 @@ static class TestHost
     public static void Reset()
     {
         File.Delete(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_FILE"));
+        Restart();
+    }
+
+    // As the program ended and started again on the same device: the saved data stays.
+    public static void Restart()
+    {
         EngineHost.Reset();
         foreach (KeyValuePair<FieldInfo, object> field in s_fresh_statics)
             field.Key.SetValue(null, field.Value);
