@@ -1,6 +1,7 @@
 // What the UI shows, printed when it changes: the level loaded, each HUD panel shown or hidden (by its Animator's
 // bools, see HudScene) and each visible text's new text, once it has settled (a counting animation prints its end).
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,6 +12,8 @@ namespace Host
     {
         // Frames a text must keep its value before it is printed.
         const int SETTLE_FRAMES = 6;
+        // The HUD objects that the game shows and hides by activating them: the wind display and the swipe path.
+        static readonly HashSet<string> s_activated = new HashSet<string> { "Wind", "SwipePath" };
 
         readonly TextWriter m_out;
         readonly Dictionary<Text, string> m_printed = new Dictionary<Text, string> ();
@@ -20,6 +23,7 @@ namespace Host
         readonly Dictionary<GameObject, bool> m_visible = new Dictionary<GameObject, bool> ();
         GameObject m_hud;
         GameManager m_level;
+        string m_swipe_path;
         int m_frame;
 
         public Display (TextWriter output) { m_out = output; }
@@ -60,6 +64,21 @@ namespace Host
 
             foreach (Text text in hud.GetComponentsInChildren<Text> ())
                 update (text);
+            swipePath (hud.GetComponent<HUDRelay> ());
+        }
+
+        // The swipe path's direction, printed as the swipe that follows it (as long as the straight throw, 3 units).
+        void swipePath (HUDRelay relay)
+        {
+            GameObject path = relay != null ? relay.m_swipe_path_base : null;
+            string now = null;
+            if (path != null && visible (path)) {
+                Vector3 along = path.transform.rotation * new Vector3 (0f, 3f, 0f);
+                now = "swipe " + along.x.ToString ("0.00", CultureInfo.InvariantCulture) + " " + along.y.ToString ("0.00", CultureInfo.InvariantCulture);
+            }
+            if (now != null && now != m_swipe_path)
+                print ("[path] " + now);
+            m_swipe_path = now;
         }
 
         // Prints the texts still settling.
@@ -118,9 +137,12 @@ namespace Host
                 print ((now ? "[show] " : "[hide] ") + go.name);
         }
 
-        // Shown by its own Animator's "on" or "hidden", or by its parent's Animator bool of its name.
+        // Shown by its own Animator's "on" or "hidden", or by its parent's Animator bool of its name; or one of the
+        // objects that the game shows and hides by activating them alone.
         static bool isPanel (GameObject go)
         {
+            if (s_activated.Contains (go.name))
+                return true;
             Animator own = go.GetComponent<Animator> ();
             Animator parent = go.transform.parent != null ? go.transform.parent.GetComponent<Animator> () : null;
             return has (own, "on") || has (own, "hidden") || has (parent, go.name);

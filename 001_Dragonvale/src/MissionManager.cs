@@ -486,7 +486,7 @@ public class MissionManager : MonoBehaviour
 		string mission = m_generated_mission_names[index];
 
 		//ensure the same mission is not repeated twice in a row
-		while( s_current_mission_name == mission )
+		while( s_current_mission.title == mission )
 		{
 			index = UnityEngine.Random.Range(0,m_generated_mission_names.Count);
 			mission = m_generated_mission_names[index];

@@ -177,7 +177,9 @@ namespace Host
             GameObject panel = display.m_mission_animator.gameObject;
             display.m_mission_title_text = Build.text ("Title", panel, "wildcard");
             display.m_mission_body_text = Build.text ("Body", panel, "wildcard");
-            display.m_mission_reward_text = Build.text ("Reward", panel, "wildcard");
+            // Only the mission of the moment shows its reward; the code never fills the modal's.
+            if (name == "Mission")
+                display.m_mission_reward_text = Build.text ("Reward", panel, "wildcard");
             display.m_icon_image = Build.image ("Icon", panel);
             Button go = Build.button (name + "GoButton", panel, hud.goToMissionDestination);
             display.m_confirmation_text = Build.text ("Label", go.gameObject, "show_me");
