@@ -1,4 +1,4 @@
-// The typed commands, one a line: swipe DX DY, click NAME, wait SECONDS, back, quit. Blank lines and lines starting
+// The typed commands, one a line: swipe DX DY, click NAME, wait SECONDS, event OBJECT METHOD, back, quit. Blank lines and lines starting
 // with # are skipped. Game time passes only while a command runs.
 using System;
 using System.Globalization;
@@ -40,6 +40,12 @@ namespace Host
                 else
                     Launcher.s_display.print ("[host] usage: wait SECONDS");
                 break;
+            case "event":
+                if (words.Length == 3)
+                    PropReport.animationEvent (words[1], words[2]);
+                else
+                    Launcher.s_display.print ("[host] usage: event OBJECT METHOD");
+                break;
             case "back":
                 EngineHost.KeyDown (KeyCode.Escape);
                 Launcher.step ();
@@ -47,7 +53,7 @@ namespace Host
             case "quit":
                 return false;
             default:
-                Launcher.s_display.print ("[host] unknown command: " + words[0] + " (swipe DX DY, click NAME, wait SECONDS, back, quit)");
+                Launcher.s_display.print ("[host] unknown command: " + words[0] + " (swipe DX DY, click NAME, wait SECONDS, event OBJECT METHOD, back, quit)");
                 break;
             }
             return !EngineHost.QuitRequested;

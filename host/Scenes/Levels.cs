@@ -20,6 +20,7 @@ namespace Host
                 string scene = level.scene_name;
                 EngineHost.RegisterScene (scene, () => build (scene));
             }
+            Props.register ();
         }
 
         static void build (string scene)
@@ -61,10 +62,12 @@ namespace Host
                 Build.node ("intern_chair", null, 0f, 0f, BASKET_Z).AddComponent<Animator> ();
                 Build.node ("character_intern", null, 2f, 0f, BASKET_Z).AddComponent<Animator> ();
             }
+
+            Props.build (scene, game);
         }
 
         // A basket under two holders (the vacuum aims at its grandparent), with its HitSensor just below the rim.
-        static BasketBehavior basket (string name, float x, float y)
+        internal static BasketBehavior basket (string name, float x, float y)
         {
             GameObject root = Build.node (name + "_root", null, x, y, BASKET_Z);
             GameObject mount = Build.node (name + "_mount", root);

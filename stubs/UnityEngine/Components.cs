@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's animation, particle, renderer and canvas components, the screen, gizmos and the
-// inspector attributes: only the members the game calls. Nothing animates or renders; the Animator keeps the
-// parameters set on it and a particle system keeps the particles handed to it.
+// inspector attributes: only the members the game calls (and the host, which plays the props' animator controllers).
+// Nothing animates or renders; the Animator keeps the parameters and layer weights set on it and a particle system
+// keeps the particles handed to it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +21,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        // A parameter exists once it is set; a trigger stays set.
+        // A parameter exists once it is set; a trigger stays set until it is reset.
         readonly Dictionary<string, AnimatorControllerParameterType> m_types = new Dictionary<string, AnimatorControllerParameterType> ();
         readonly Dictionary<string, float> m_values = new Dictionary<string, float> ();
 
@@ -51,9 +52,25 @@ namespace UnityEngine
         public void SetFloat (string name, float value) { set (name, AnimatorControllerParameterType.Float, value); }
         public void SetInteger (string name, int value) { set (name, AnimatorControllerParameterType.Int, value); }
 
-        // The stand-in's controllers have no named layers.
-        public int GetLayerIndex (string layerName) { return -1; }
-        public void SetLayerWeight (int layerIndex, float weight) { }
+        // Taking the transition that a trigger starts consumes it; the host takes it, as the controller would.
+        public void ResetTrigger (string name)
+        {
+            m_types.Remove (name);
+            m_values.Remove (name);
+        }
+
+        // The controller's layers, named by the host (EngineHost.SetAnimatorLayers); each starts at weight 1.
+        internal readonly List<string> m_layers = new List<string> ();
+        internal readonly List<float> m_layer_weights = new List<float> ();
+
+        public int GetLayerIndex (string layerName) { return m_layers.IndexOf (layerName); }
+        public float GetLayerWeight (int layerIndex) { return m_layer_weights[layerIndex]; }
+
+        public void SetLayerWeight (int layerIndex, float weight)
+        {
+            if (layerIndex >= 0 && layerIndex < m_layer_weights.Count)
+                m_layer_weights[layerIndex] = weight;
+        }
     }
 
     public class ParticleSystem : Component

@@ -34,6 +34,15 @@ namespace UnityEngine
                 Runtime.step ();
         }
 
+        // Names the layers of an animator's controller, as the controller asset would; each starts at weight 1.
+        public static void SetAnimatorLayers (Animator animator, params string[] layers)
+        {
+            foreach (string layer in layers) {
+                animator.m_layers.Add (layer);
+                animator.m_layer_weights.Add (1f);
+            }
+        }
+
         // Input, in screen pixels; a press, a release or a key counts during the next frame.
         public static void SetMousePosition (float x, float y) { Input.s_mouse_position = new Vector3 (x, y, 0f); }
         public static void MouseDown () { Input.s_down = true; Input.s_held = true; }
