@@ -1,11 +1,12 @@
 // The props of the levels that have them, holding what their scripts look up. With no wind, a swipe (DX, DY) lands a
 // ball at x = 6.1 DX / |(DX, DY)|: "swipe 3 4" at x 3.66, "swipe -1 3" at -1.93, "swipe 4 3" at 4.88, "swipe 1 0" at
-// 6.1; the props stand there, on the basket's plane.
-// - Medium: the computer (catches fire from a burning ball), the papers (too) and the filing cabinet (a hit files the
-//   papers away, putting their fire out), the accountant (cheers a new best, sighs at a lost streak, waves when
-//   clicked);
-// - Easy: the jerk's chair and the co-worker beside it;
-// - Boss: the boss, his coffee cup (a basket), the aquarium with its water and its chest (a basket);
+// 6.1 (and their mirrors at -x); the props are hit there, on the basket's plane.
+// - Medium: the computer at 3.66 (catches fire from a burning ball), the papers at -6.1 (too) and the filing cabinet at
+//   -3.66 (a hit files the papers away, putting their fire out), the accountant (cheers a new best, sighs at a lost
+//   streak, waves when clicked);
+// - Easy: the jerk's chair at 3.66 and the co-worker beside it;
+// - Boss: the boss at -3.66, his coffee cup at -1.93 (a basket), the aquarium: its left glass at 3.66, its water and
+//   chest at 4.88 (a basket), its right glass at 6.1;
 // - Intern: the intern's chair rolling the basket from side to side (the freeze power-up stops it).
 using System.Collections.Generic;
 using Dragonvale;
