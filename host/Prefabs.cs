@@ -44,6 +44,8 @@ namespace Host
         public static GameObject s_item_unlock;
         // The level-up explosions of the multiplier meter, 2x to 6x.
         public static GameObject[] s_multiplier_effects;
+        // What a freeze spawns on the moving basket.
+        public static GameObject s_freeze_effect;
 
         public static void register ()
         {
@@ -62,6 +64,7 @@ namespace Host
             s_multiplier_effects = new GameObject[5];
             for (int i = 0; i < 5; i++)
                 s_multiplier_effects[i] = EngineHost.RegisterPrefab (null, new GameObject ("MultiplierExplosion_" + (i + 2) + "x"));
+            s_freeze_effect = EngineHost.RegisterPrefab (null, new GameObject ("FreezeEffect"));
         }
 
         // A menu button: its click goes to MenuButtonRelay.buttonPressed. A level button shows only its icon and title;

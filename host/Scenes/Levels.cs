@@ -1,7 +1,8 @@
 // The level scenes, one per level of the catalogue: what GameManager and the balls look up. The camera looks along +z
 // from z = -10 over a view 10 units high; balls start near the bottom (x = 0) and are thrown into the depth, landing on
 // the basket's plane (z = 6). A ball swiped straight up lands at x = 0, where the basket stands: it falls through the
-// basket's HitSensor; one swiped far to the side lands beside it, on the floor.
+// basket's HitSensor; one swiped far to the side lands beside it, on the floor. On the Intern level the basket
+// rides the intern's rolling chair.
 using System;
 using UnityEngine;
 
@@ -58,9 +59,22 @@ namespace Host
             Build.node ("FanRight", null, 4f, 0f, BASKET_Z).tag = "FanRight";
 
             if (scene == "Intern") {
-                Build.node ("intern_chair", null, 0f, 0f, BASKET_Z).AddComponent<Animator> ();
+                GameObject chair = Build.node ("intern_chair", null, 0f, 0f, BASKET_Z);
+                chair.AddComponent<Animator> ();
                 Build.node ("character_intern", null, 2f, 0f, BASKET_Z).AddComponent<Animator> ();
+                movingBasket (game.m_baskets[0], chair);
             }
+        }
+
+        // The basket rides on the intern's rolling chair: the chair's clip moves it, and freezing stops the clip.
+        static void movingBasket (BasketBehavior basket, GameObject chair)
+        {
+            basket.transform.parent.parent.SetParent (chair.transform);
+            chair.AddComponent<RollingClip> ();
+            MovingBasketManager manager = Build.node ("MovingBasketManager", null).AddComponent<MovingBasketManager> ();
+            manager.m_motion_animators = new[] { chair.GetComponent<Animator> () };
+            manager.freeze_effect = Prefabs.s_freeze_effect;
+            manager.m_freeze_spawn_root = basket.gameObject;
         }
 
         // A basket under two holders (the vacuum aims at its grandparent), with its HitSensor just below the rim.
@@ -78,6 +92,31 @@ namespace Host
             trigger.isTrigger = true;
             trigger.size = new Vector2 (2f * HALF_WIDTH, 0.5f);
             return basket;
+        }
+    }
+
+    // The chair's clip, played as its Animator would: it rolls from side to side at the Animator's speed, while the
+    // Animator is enabled.
+    sealed class RollingClip : MonoBehaviour
+    {
+        const float AMPLITUDE = 2.5f;
+        const float PERIOD = 6f;
+
+        Animator m_animator;
+        float m_time;
+
+        void Awake ()
+        {
+            m_animator = GetComponent<Animator> ();
+        }
+
+        void Update ()
+        {
+            if (!m_animator.enabled)
+                return;
+            m_time += Time.deltaTime * m_animator.speed;
+            Vector3 position = transform.localPosition;
+            transform.localPosition = new Vector3 (AMPLITUDE * (float)Math.Sin (2.0 * Math.PI * m_time / PERIOD), position.y, position.z);
         }
     }
 }
