@@ -16,6 +16,7 @@ namespace Host
         readonly Dictionary<Text, string> m_printed = new Dictionary<Text, string> ();
         readonly Dictionary<Text, KeyValuePair<string, int>> m_pending = new Dictionary<Text, KeyValuePair<string, int>> ();
         readonly Dictionary<GameObject, bool> m_panels = new Dictionary<GameObject, bool> ();
+        readonly Dictionary<Toggle, bool> m_toggles = new Dictionary<Toggle, bool> ();
         // This frame's answers of visible ().
         readonly Dictionary<GameObject, bool> m_visible = new Dictionary<GameObject, bool> ();
         GameObject m_hud;
@@ -40,6 +41,7 @@ namespace Host
                 m_printed.Clear ();
                 m_pending.Clear ();
                 m_panels.Clear ();
+                m_toggles.Clear ();
             }
             if (hud == null)
                 return;
@@ -60,6 +62,20 @@ namespace Host
 
             foreach (Text text in hud.GetComponentsInChildren<Text> ())
                 update (text);
+            foreach (Toggle toggle in hud.GetComponentsInChildren<Toggle> ())
+                update (toggle);
+        }
+
+        // A shown toggle's state, printed when it is shown and when it flips.
+        void update (Toggle toggle)
+        {
+            bool was;
+            if (!visible (toggle.gameObject))
+                m_toggles.Remove (toggle);
+            else if (!m_toggles.TryGetValue (toggle, out was) || was != toggle.isOn) {
+                m_toggles[toggle] = toggle.isOn;
+                print ("[toggle] " + toggle.name + ": " + (toggle.isOn ? "on" : "off"));
+            }
         }
 
         // Prints the texts still settling.

@@ -10,8 +10,9 @@ public class BootLoader : MonoBehaviour {
 
 	void Start() {
 		Platform.Start();
-		UserdataManager.initializeUserdata();
+		// The achievements first: a first run's import of the older version's paper points checks them.
 		AchievementsManager.importData();
+		UserdataManager.initializeUserdata();
 
 		AnalyticsManager.startSession();
 		AnalyticsManager.sendSessionStartEvent(UserdataManager.getLastVersion());

@@ -126,6 +126,8 @@ namespace Host
             Build.button ("RateButton", settings, hud.showRatingsDialog);
             Build.button ("PrivacyPolicyButton", settings, hud.showPrivacyPolicy);
             hud.m_pt1_credits = Build.ui ("Credits", settings);
+            // The debug hooks the HUD offers: the user data reset.
+            Build.button ("ResetUserDataButton", Build.ui ("DebugButtons", settings), hud.resetUserData);
 
             GameObject store = tabPage (menu, 3);
             hud.m_store_tabs = Build.messenger ("StoreTabs", store, "items", true);

@@ -41,6 +41,8 @@ namespace Host
             game.m_rewind_state = new GameManager.RewindBallState ();
 
             Build.node ("InputManager", null).AddComponent<InputManager> ();
+            // The level's own button back to the menu (RootScene).
+            Build.button ("HomeButton", null, game.returnToMenu);
             Build.node ("MultiplierRelaySpawner", null).AddComponent<MultiplierRelaySpawner> ();
 
             // One physics material per ball the level keeps (20) and the ready one.

@@ -209,3 +209,4 @@ int BF_PT2_GetThrowableOwned(const char *throwable) { Pt2 *p = pt2(throwable, 0)
 void stub_pt2_set_level(const char *name, int score, int hi) { Pt2 *p = pt2(name, 1); p->score = score; p->hi = hi; }
 void stub_pt2_set_paper_points(int points) { s_pp = points; }
 void stub_pt2_set_owned(const char *name) { pt2(name, 1)->owned = 1; }
+void stub_pt2_clear(void) { while (s_npt2) free(s_pt2[--s_npt2].name); s_pp = 0; }
