@@ -2,8 +2,8 @@ using UnityEngine;
 using Dalrovik.Platform.Core;
 
 /// <summary>
-/// The script of RootScene: starts what nothing else starts (the platform services, the user
-/// data, the achievements, the analytics session, the store's products and a silent sign-in),
+/// The script of RootScene: starts what nothing else starts (the platform services, the
+/// achievements, the user data, the analytics session, the store's products and a silent sign-in),
 /// keeps the version, then loads the current level through the loading screen.
 /// </summary>
 public class BootLoader : MonoBehaviour {
