@@ -1,7 +1,6 @@
 // What the level props do, printed as "[prop] ..." lines, and the props' animation played as their assets would play
-// it: the controllers of their Animators (PropAnimator), the intern chair's rolling clip (ChairClip), and the animation
-// events a clip calls (the "event OBJECT METHOD" command).
-using System;
+// it: the controllers of their Animators (PropAnimator) and the animation events a clip calls (the "event OBJECT
+// METHOD" command).
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -29,7 +28,7 @@ namespace Host
     // The controller of a prop's Animator: a trigger set on it starts the state of its name (the transition consumes
     // the trigger), whose state machine behaviours are told of the entry; the state ends after STATE_LENGTH seconds,
     // and they are told of the exit. A disabled Animator takes no transition. Prints each state entered and each
-    // change of a bool, a layer's weight or the speed.
+    // change of a bool or a layer's weight.
     public sealed class PropAnimator : MonoBehaviour
     {
         const float STATE_LENGTH = 1f;
@@ -43,21 +42,15 @@ namespace Host
         Animator m_animator;
         string m_state;
         float m_state_start;
-        float m_speed;
         readonly Dictionary<string, string> m_shown = new Dictionary<string, string> ();
 
         void Awake ()
         {
             m_animator = GetComponent<Animator> ();
-            m_speed = m_animator.speed;
         }
 
         void LateUpdate ()
         {
-            if (m_animator.speed != m_speed) {
-                m_speed = m_animator.speed;
-                PropReport.print (name + ": speed " + PropReport.format (m_speed) + " at x " + PropReport.format (transform.position.x));
-            }
             if (!m_animator.isActiveAndEnabled)
                 return;
             if (m_state != null && Time.time - m_state_start >= STATE_LENGTH - 1e-4f)
@@ -183,7 +176,7 @@ namespace Host
         }
     }
 
-    // On an effect's prefab (splashes, the freeze effect): prints where it appears.
+    // On an effect's prefab (the splashes): prints where it appears.
     sealed class SpawnReport : MonoBehaviour
     {
         void Start ()
@@ -202,31 +195,6 @@ namespace Host
             if (ball != null)
                 PropReport.print (ball.m_properties.ball_type + " in the water: speed " + PropReport.format (ball.m_rigidbody.velocity.magnitude)
                     + ", drag " + PropReport.format (ball.m_rigidbody.drag));
-        }
-    }
-
-    // The intern chair's clip: the chair, with the basket on it, rolls from side to side at its Animator's speed; a
-    // speed of 0 or a disabled Animator holds it where it is.
-    sealed class ChairClip : MonoBehaviour
-    {
-        const float AMPLITUDE = 3f;
-        const float PERIOD = 4f;
-
-        Animator m_animator;
-        float m_time;
-
-        void Awake ()
-        {
-            m_animator = GetComponent<Animator> ();
-        }
-
-        void Update ()
-        {
-            if (!m_animator.isActiveAndEnabled)
-                return;
-            m_time += Time.deltaTime * m_animator.speed;
-            Vector3 p = transform.localPosition;
-            transform.localPosition = new Vector3 (AMPLITUDE * (float)Math.Sin (2.0 * Math.PI * m_time / PERIOD), p.y, p.z);
         }
     }
 }

@@ -6,8 +6,7 @@
 //   streak, waves when clicked);
 // - Easy: the jerk's chair at 3.66 and the co-worker beside it;
 // - Boss: the boss at -3.66, his coffee cup at -1.93 (a basket), the aquarium: its left glass at 3.66, its water and
-//   chest at 4.88 (a basket), its right glass at 6.1;
-// - Intern: the intern's chair rolling the basket from side to side (the freeze power-up stops it).
+//   chest at 4.88 (a basket), its right glass at 6.1.
 using System.Collections.Generic;
 using Dragonvale;
 using UnityEngine;
@@ -20,7 +19,6 @@ namespace Host
         static GameObject s_fire;
         static GameObject s_splash_small;
         static GameObject s_splash_large;
-        static GameObject s_freeze_effect;
 
         public static void register ()
         {
@@ -32,7 +30,6 @@ namespace Host
 
             s_splash_small = effect ("splash_small");
             s_splash_large = effect ("splash_large");
-            s_freeze_effect = effect ("freeze_effect");
         }
 
         static void particles (GameObject go)
@@ -59,9 +56,6 @@ namespace Host
                 break;
             case "Boss":
                 boss (game);
-                break;
-            case "Intern":
-                movingBasket (game);
                 break;
             }
         }
@@ -216,25 +210,6 @@ namespace Host
 
             game.m_baskets = new[] { game.m_baskets[0], cup, chest };
             watch (new[] { sensor.m_cup_basket_root, aquarium.m_intact_pieces[0], water, broken }, body);
-        }
-
-        // The basket rides on the intern's chair, which rolls from side to side; the intern's Animator moves with it.
-        static void movingBasket (GameManager game)
-        {
-            GameObject chair = GameObject.Find ("intern_chair");
-            game.m_baskets[0].transform.parent.parent.SetParent (chair.transform);
-            chair.AddComponent<ChairClip> ();
-            chair.AddComponent<PropAnimator> ();
-            MeshRenderer chair_renderer = renderer (chair, "intern_chair");
-
-            MovingBasketManager manager = Build.node ("MovingBasketManager", null).AddComponent<MovingBasketManager> ();
-            manager.m_motion_animators = new[] { chair.GetComponent<Animator> (), GameObject.Find ("character_intern").GetComponent<Animator> () };
-            manager.m_render_root = chair;
-            manager.freeze_material = new Material { name = "frozen" };
-            manager.freeze_effect = s_freeze_effect;
-            manager.m_freeze_spawn_root = game.m_baskets[0].gameObject;
-
-            watch (new GameObject[0], chair_renderer);
         }
     }
 }

@@ -4,8 +4,8 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// The level props (host/Scenes/Props.cs): fire, water and aquarium, the boss and his coffee cup, the moving basket and
-// the characters. Each test starts a new device on the prop's level with the throwable it needs, and throws with no
+// The level props (host/Scenes/Props.cs): fire, water and aquarium, the boss and his coffee cup, and the characters
+// (the moving basket and its freeze: PowerupTests). Each test starts a new device on the prop's level with the throwable it needs, and throws with no
 // wind, so that a swipe lands where Props.cs says.
 public class PropsTests
 {
@@ -208,33 +208,6 @@ public class PropsTests
         Assert.True(boss.GetBool("FloaterInTheBowl"));
         Commands.run("event character_boss removeBallFromCoffee");
         Assert.False(boss.GetBool("FloaterInTheBowl"));
-    }
-
-    [Fact]
-    public void InternsChairRollsTheBasketUntilTheFreezePowerupStopsItForOneThrow()
-    {
-        TestHost.Reset();
-        UserdataManager.setCurrentLevel("Intern");
-        PlayerPrefs.SetInt("paper_points", 100);
-        Launcher.boot();
-        Transform chair = GameObject.Find("intern_chair").transform;
-        float x = chair.position.x;
-        Launcher.run(0.5f);
-        Assert.NotEqual(x, chair.position.x);
-
-        Commands.run("click MenuButton");
-        Commands.run("click StoreTab");
-        Commands.run("click freeze_name");
-        x = chair.position.x;
-        Launcher.run(1f);
-        Assert.Equal(x, chair.position.x);
-        Assert.Equal("frozen", material("intern_chair"));
-
-        toss("0 3");
-        x = chair.position.x;
-        Launcher.run(0.5f);
-        Assert.NotEqual(x, chair.position.x);
-        Assert.Equal("intern_chair", material("intern_chair"));
     }
 
     [Fact]
