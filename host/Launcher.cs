@@ -12,6 +12,7 @@ namespace Host
         const float BOOT_TIMEOUT = 10f;
 
         public static Display s_display = new Display (Console.Out);
+        public static PlayDisplay s_play_display = new PlayDisplay ();
 
         public static void register ()
         {
@@ -35,6 +36,7 @@ namespace Host
         {
             EngineHost.Step ();
             s_display.update ();
+            s_play_display.update ();
         }
 
         public static void run (float seconds)

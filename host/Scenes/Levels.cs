@@ -50,6 +50,8 @@ namespace Host
                 materials.m_materials.Add (new PhysicsMaterial2D ("ball_material_" + i));
 
             game.m_baskets = new[] { basket ("main_basket", 0f, 0f) };
+            if (scene == "Cubicle")
+                game.m_baskets = new[] { game.m_baskets[0], mug () };
 
             GameObject floor = Build.node ("Floor", null, 0f, -1f, BASKET_Z);
             floor.AddComponent<BoxCollider2D> ().size = new Vector2 (40f, 1f);
@@ -61,6 +63,16 @@ namespace Host
                 Build.node ("intern_chair", null, 0f, 0f, BASKET_Z).AddComponent<Animator> ();
                 Build.node ("character_intern", null, 2f, 0f, BASKET_Z).AddComponent<Animator> ();
             }
+        }
+
+        // The Cubicle's coffee mug, left of the main basket: a second basket (the hot_coffee achievement's
+        // "mug_basket"), worth two paper points a hit. A ball swiped half-way to the left (swipe -1.5 2.6) with no
+        // wind is thrown at it.
+        static BasketBehavior mug ()
+        {
+            BasketBehavior mug = basket ("mug_basket", -3f, 0f);
+            mug.point_value = 2;
+            return mug;
         }
 
         // A basket under two holders (the vacuum aims at its grandparent), with its HitSensor just below the rim.
