@@ -2,16 +2,17 @@ using UnityEngine;
 using Dalrovik.Platform.Core;
 
 /// <summary>
-/// The script of RootScene: starts what nothing else starts (the platform services, the user
-/// data, the achievements, the analytics session, the store's products and a silent sign-in),
+/// The script of RootScene: starts what nothing else starts (the platform services, the
+/// achievements, the user data, the analytics session, the store's products and a silent sign-in),
 /// keeps the version, then loads the current level through the loading screen.
 /// </summary>
 public class BootLoader : MonoBehaviour {
 
 	void Start() {
 		Platform.Start();
-		UserdataManager.initializeUserdata();
+		// The achievements first: a first run's import of the older version's paper points checks them.
 		AchievementsManager.importData();
+		UserdataManager.initializeUserdata();
 
 		AnalyticsManager.startSession();
 		AnalyticsManager.sendSessionStartEvent(UserdataManager.getLastVersion());
