@@ -168,7 +168,7 @@ public class AnalyticsManager : MonoBehaviour {
 		float rolling_hit_percentage = UserdataManager.getRollingHitPercentage(10);
 		object_tossed_event.Add ("ROLLING_HIT_PERCENT", rolling_hit_percentage, 2);
 
-		Int32 shots_since_last_purchase = UserdataManager.getShotsSinceThrowablePurchased();
+		Int32 shots_since_last_purchase = UserdataManager.getShotsSinceHiScore();
 		// Floors to a multiple of 5: 13 becomes 10, 4 becomes 0.
 		int shots_since_last_purchase_bucketed = PlaceInBucket (shots_since_last_purchase, 5);
 		object_tossed_event.Add ("THROWS_SINCE_LAST_HIGH_SCORE", shots_since_last_purchase_bucketed);
@@ -177,7 +177,7 @@ public class AnalyticsManager : MonoBehaviour {
 		int minutes_since_last_hi_score_bucketed = PlaceInBucket (minutes_since_last_hi_score, 5);
 		object_tossed_event.Add ("TIME_SINCE_LAST_HIGH_SCORE", minutes_since_last_hi_score_bucketed);
 
-		// Reads the same counter as the THROWS_SINCE_LAST_HIGH_SCORE value but buckets it by 10,
+		// Reads the shots since the last throwable purchase and buckets them by 10,
 		// so 13 becomes 10 here.
 		Int32 shots_since_last_upgrade_equipped = UserdataManager.getShotsSinceThrowablePurchased();
 		int shots_since_last_upgrade_bucketed = PlaceInBucket (shots_since_last_upgrade_equipped, 10);

@@ -630,7 +630,7 @@ public class HUDRelay : MonoBehaviour
 
         AdManager.adCallback failure_handler = delegate
         {
-            AnalyticsManager.sendIncentVideoServedEvent("REWIND", true);
+            AnalyticsManager.sendIncentVideoServedEvent("REWIND", false);
             preloadVideoAd();
         };
 

@@ -41,6 +41,7 @@ public class IAPManager : MonoBehaviour
                     type = ProductType.NonConsumable;
 
                 ProductDescription product = new ProductDescription(iap_key, mapped_identifier, type);
+                product.Price = iap_list[i].dollar_value;
 
                 description.Add(product);
             }

@@ -112,7 +112,7 @@ namespace Host
             Build.button ("SettingsTab", page, () => showTab (menu, 2));
             hud.m_store_tab = Build.button ("StoreTab", page, () => showTab (menu, 3), hud.visitStore);
             hud.m_stuff_tab_animator = hud.m_store_tab.gameObject.AddComponent<Animator> ();
-            Button services_tab = Build.button ("GameServicesTab", page, () => showTab (menu, 4));
+            Button services_tab = Build.button ("GameServicesTab", page, () => showTab (menu, 4), hud.setLoginButtonState);
             hud.m_watercooler_tab_image = Build.image ("Icon", services_tab.gameObject);
 
             GameObject levels = tabPage (menu, 1);

@@ -41,3 +41,5 @@ void BFAdsShowInterstitial(void *svc, void *h, AdsCb cb, const char *tag, float 
 /* Stand-in only: whether a banner with this tag shows; whether the next interstitial is ready. */
 int stub_ads_banner_shown(const char *tag) { return banner(tag) >= 0; }
 void stub_ads_set_interstitial_ready(int ready) { s_ready = ready; }
+/* Stand-in only: ads enabled again, no banner shown and no interstitial ready, as on a new install. */
+void stub_ads_reset(void) { while (s_nbanners) free(s_banners[--s_nbanners]); s_disabled = s_ready = 0; }

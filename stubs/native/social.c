@@ -1,5 +1,6 @@
 /* Stand-in for the native `game` library: game services sign-in (one local player), leaderboards,
-   achievements, the social caches (persons, friend scores, photos) and tweets. */
+   achievements, the social caches (persons, friend scores, photos) and tweets. Scores posted and
+   achievements unlocked are kept as events too (stub_events_*). */
 #include "game.h"
 #include <stdlib.h>
 #include <string.h>
@@ -54,6 +55,7 @@ void BFGoogleGamePostScore(void *svc, void *h, RespCb cb, int64_t score, const c
     if (!s_in) { cb(h, &s_not_in); return; }
     Best *s = best(key, 1);
     if (score > s->score) s->score = score;
+    ev_add("[game services] score %lld posted to %s", (long long)score, key);
     cb(h, NULL);
 }
 void BFGoogleGameGetLeaderboardScores(void *svc, void *h, ListCb cb, int timeScope, int playerScope, uint32_t maxResults, const char *key) {
@@ -65,18 +67,23 @@ void BFGoogleGameGetMyScore(void *svc, void *h, ScoreCb cb, int timeScope, const
     Best *s = best(key, 0);
     if (!s_in) cb(h, &s_not_in, 0); else cb(h, NULL, s ? s->score : 0);
 }
+/* ---- achievements: JSON {"1":key,"2":steps,"3":unlocked,"4":revealed} ---- */
+typedef struct { char *key; int steps, unlocked, revealed; } Ach;
+static Ach *s_ach; static int s_nach;
+
+/* The screens show the best scores posted (to every leaderboard, or to `key`), or the achievements unlocked. */
 static void display(void *h, RespCb cb, const char *what, const char *key) {
     if (!s_in) { cb(h, &s_not_in); return; }
-    show("[game services] shows %s%s%s", what, key ? " " : "", key ? key : "");
+    Buf b = {0}; bput(&b, "[game services] shows %s%s%s:", what, key ? " " : "", key ? key : "");
+    if (!strcmp(what, "achievements")) { for (int i = 0; i < s_nach; i++) if (s_ach[i].unlocked) bput(&b, " %s", s_ach[i].key); }
+    else for (int i = 0; i < s_nbest; i++) if (!key || !strcmp(s_best[i].key, key)) bput(&b, " %s=%lld", s_best[i].key, (long long)s_best[i].score);
+    show("%s", b.s); free(b.s);
     cb(h, NULL);
 }
 void BFGoogleGameDisplayLeaderboardsUI(void *svc, void *h, RespCb cb, const char *key) { display(h, cb, "leaderboard", key); }
 void BFGoogleGameDisplayAllLeaderboardsUI(void *svc, void *h, RespCb cb) { display(h, cb, "all leaderboards", NULL); }
 void BFGoogleGameDisplayAchievementsUI(void *svc, void *h, RespCb cb) { display(h, cb, "achievements", NULL); }
 
-/* ---- achievements: JSON {"1":key,"2":steps,"3":unlocked,"4":revealed} ---- */
-typedef struct { char *key; int steps, unlocked, revealed; } Ach;
-static Ach *s_ach; static int s_nach;
 static Ach *ach(void *h, RespCb cb, const char *key) {
     if (!s_in) { cb(h, &s_not_in); return NULL; }
     for (int i = 0; i < s_nach; i++) if (!strcmp(s_ach[i].key, key)) return &s_ach[i];
@@ -86,7 +93,7 @@ static Ach *ach(void *h, RespCb cb, const char *key) {
 }
 void BFGoogleGameUnlockAchievement(void *svc, void *h, RespCb cb, const char *key) {
     Ach *a = ach(h, cb, key);
-    if (a) { a->unlocked = a->revealed = 1; cb(h, NULL); }
+    if (a) { a->unlocked = a->revealed = 1; ev_add("[game services] achievement %s unlocked", key); cb(h, NULL); }
 }
 void BFGoogleGameRevealAchievement(void *svc, void *h, RespCb cb, const char *key) {
     Ach *a = ach(h, cb, key);

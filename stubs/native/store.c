@@ -1,4 +1,5 @@
 /* Stand-in for the native `game` library: the store (IAP) and rewarded video ads.
+   Products are those the game described, given back with the price it described (in US dollars).
    Nothing is paid unless a test calls stub_iap_set_purchase; no ad is ready unless it calls
    stub_video_ad_set_ready. */
 #include "game.h"
@@ -6,12 +7,12 @@
 #include <string.h>
 
 /* IAPResponseCode values used here. */
-enum { IAP_PRODUCT_NOT_FOUND = 1, IAP_USER_CANCELLED = 9, IAP_RESTORE_FAILED = 10, IAP_DESCRIPTION_NOT_SET = 12 };
+enum { IAP_PRODUCT_NOT_FOUND = 1, IAP_RESTORE_FAILED = 10, IAP_DESCRIPTION_NOT_SET = 12, IAP_PURCHASING_UNAVAILABLE = 13 };
 typedef void (*SubsCb)(void *h, PlatformErrorInternal *e, int32_t len, const char *bytes);
 typedef void (*FlagCb)(void *h, PlatformErrorInternal *e, int32_t result);
 typedef void (*KeyCb)(void *h, const char *key);
 
-typedef struct { char *name, *id; int type; } Product;          /* type: ProductType */
+typedef struct { char *name, *id; int type; double price; } Product;  /* type: ProductType; price in US dollars, -1 if not described */
 typedef struct { char *name, *id; int type, outstanding; } Owned;
 static Product *s_prod; static int s_nprod;
 static Owned *s_own; static int s_nown;
@@ -38,12 +39,13 @@ static int owned(Owned *o) { return o->outstanding || o->type != 0; }
 static void on_desc(void *ctx, int obj, const char *k, const char *v) {
     if (obj >= s_nprod) {
         s_prod = realloc(s_prod, (obj + 1) * sizeof *s_prod);
-        s_prod[s_nprod++] = (Product){ sdup(""), sdup(""), 0 };
+        s_prod[s_nprod++] = (Product){ sdup(""), sdup(""), 0, -1 };
     }
     Product *p = &s_prod[obj];
     if (!strcmp(k, "1")) { free(p->name); p->name = sdup(v); }
     else if (!strcmp(k, "2")) { free(p->id); p->id = sdup(v); }
     else if (!strcmp(k, "3")) p->type = atoi(v);
+    else if (!strcmp(k, "4")) p->price = atof(v);
 }
 void BFIAPSetPlatformProductDescription(void *svc, void *h, RespCb cb, const char *json) {
     while (s_nprod) { s_nprod--; free(s_prod[s_nprod].name); free(s_prod[s_nprod].id); }
@@ -56,7 +58,7 @@ static void purchase(void *h, RespCb cb, const char *name) {
     if (!p) { cb(h, err_at(&e, IAP_PRODUCT_NOT_FOUND, "product not found")); return; }
     if (!paid(p)) {
         show("[store] purchase of %s: not paid", name);
-        cb(h, err_at(&e, IAP_USER_CANCELLED, "payment not made"));
+        cb(h, err_at(&e, IAP_PURCHASING_UNAVAILABLE, "no payment can be made on this machine"));
         return;
     }
     own(p);
@@ -106,7 +108,9 @@ static int products(void *h, BytesCb cb, const char *name) {
     for (int i = 0; i < s_nprod; i++) {
         if (name && strcmp(s_prod[i].name, name)) continue;
         bput(&b, "{\"1\":"); bstr(&b, s_prod[i].name); bput(&b, ",\"2\":"); bstr(&b, s_prod[i].id);
-        bput(&b, ",\"3\":0,\"4\":\"\",\"5\":\"\",\"6\":\"\",\"7\":\"\"},");
+        if (s_prod[i].price < 0) bput(&b, ",\"3\":0,\"4\":\"\",\"5\":\"\"");
+        else bput(&b, ",\"3\":%g,\"4\":\"USD\",\"5\":\"$%.2f\"", s_prod[i].price, s_prod[i].price);
+        bput(&b, ",\"6\":\"\",\"7\":\"\"},");
         n++;
     }
     bend(&b); bput(&b, "]"); bcb(&b, h, cb);

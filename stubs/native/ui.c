@@ -1,6 +1,7 @@
 /* Stand-in for the native `game` library: the device's dialogs, rating prompt, mail, text input,
-   date picker, web view and video. Each prints what it would show and answers with the button
-   chosen by stub_ui_set_answer or GAME_STUB_UI_ANSWER (by default the last button). */
+   date picker, web view and video. Each prints what it would show (dialogs and web views are also
+   kept, for stub_events_*) and answers with the button chosen by stub_ui_set_answer or
+   GAME_STUB_UI_ANSWER (by default the last button). */
 #include "game.h"
 #include <stdlib.h>
 #include <string.h>
@@ -17,7 +18,7 @@ static int dialog(const char *kind, const char16_t *t, int tn, const char16_t *m
     for (int i = 0; i < n; i++) { char *s = u16(b[i], bn[i]); bput(&l, " [%s]", s); free(s); }
     int a = ui_answer(n);
     bput(&l, " -> %d", a);
-    show("%s", l.s);
+    ev_add("%s", l.s);
     free(ts); free(ms); free(l.s);
     return a;
 }
@@ -72,7 +73,7 @@ void BFPromptForApplicationUpdate(void *svc, void *h, RespCb cb, const char16_t 
     cb(h, dialog("update", title, titleLen, msg, msgLen, 3, b, bn) ? err_at(&e, UI_CANCELED, "canceled") : NULL);
 }
 void BFPlatformUIShowWebView(void *svc, void *h, RespCb cb, const char *url, int orientation) {
-    show("[ui] web view %s", url); cb(h, NULL);
+    ev_add("[ui] web view %s", url); cb(h, NULL);
 }
 void BFPlatformUIShowWebViewWithJavascript(void *svc, void *h, RespCb cb, const char *url, const char *js, int orientation) {
     show("[ui] web view %s running %s", url, js ? js : ""); cb(h, NULL);

@@ -37,6 +37,12 @@ namespace Dalrovik.Platform.IAP {
         /// </summary>
         [JsonProperty ("3")]
         public ProductType Type { get; set; }
+
+        /// <summary>
+        /// Price of the product in US dollars.
+        /// </summary>
+        [JsonProperty ("4")]
+        public float Price { get; set; }
     }
 
     /// <summary>
