@@ -20,9 +20,13 @@ public class ServicesFromHostTests : IDisposable
     [DllImport("game")] private static extern void stub_events_clear();
     [DllImport("game")] private static extern void stub_ui_set_answer(int button);
 
+    // The analytics lines that earlier tests left.
+    private readonly int m_analytics_before = stub_analytics_count();
+
     public ServicesFromHostTests()
     {
         TestHost.Reset();
+        stub_events_clear();
     }
 
     public void Dispose()
@@ -35,9 +39,10 @@ public class ServicesFromHostTests : IDisposable
         return UnityEngine.Object.FindObjectOfType<HUDRelay>();
     }
 
-    private static List<string> Sent(string analyticsEvent)
+    private List<string> Sent(string analyticsEvent)
     {
-        return Enumerable.Range(0, stub_analytics_count()).Select(stub_analytics_get).Where(line => line.StartsWith("[analytics] " + analyticsEvent + " ")).ToList();
+        return Enumerable.Range(m_analytics_before, stub_analytics_count() - m_analytics_before).Select(stub_analytics_get)
+            .Where(line => line.StartsWith("[analytics] " + analyticsEvent + " ")).ToList();
     }
 
     private static List<string> Events()
@@ -108,7 +113,6 @@ public class ServicesFromHostTests : IDisposable
         Launcher.boot();
         Commands.run("swipe 0 3");
         Commands.run("wait 6");
-        stub_events_clear();
         HitUnderTheWind();
 
         string dimensions = Events().Last(line => line.StartsWith("[localytics] custom_dimensions "));
@@ -157,7 +161,6 @@ public class ServicesFromHostTests : IDisposable
     public void AHitPostsTheScoresToTheLeaderboardsAndReportsTheAchievement()
     {
         Launcher.boot();
-        stub_events_clear();
         Commands.run("swipe 0 3");
         Commands.run("wait 2");
 

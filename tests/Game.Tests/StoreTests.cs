@@ -21,6 +21,9 @@ public class StoreTests : IDisposable
     [DllImport("game")] private static extern int stub_analytics_count();
     [DllImport("game")] private static extern string stub_analytics_get(int index);
 
+    // The analytics lines that earlier tests left.
+    private readonly int m_analytics_before = stub_analytics_count();
+
     public StoreTests()
     {
         TestHost.Reset();
@@ -51,9 +54,10 @@ public class StoreTests : IDisposable
         return UnityEngine.Object.FindObjectOfType<HUDRelay>();
     }
 
-    private static string LastSent(string analyticsEvent)
+    private string LastSent(string analyticsEvent)
     {
-        return Enumerable.Range(0, stub_analytics_count()).Select(stub_analytics_get).Last(line => line.StartsWith("[analytics] " + analyticsEvent + " "));
+        return Enumerable.Range(m_analytics_before, stub_analytics_count() - m_analytics_before).Select(stub_analytics_get)
+            .Last(line => line.StartsWith("[analytics] " + analyticsEvent + " "));
     }
 
     // A video is ready from the start: the boost offer it brings is declined, then a hit and a miss end a streak.
