@@ -21,6 +21,7 @@ namespace Host
                 string scene = level.scene_name;
                 EngineHost.RegisterScene (scene, () => build (scene));
             }
+            Props.register ();
         }
 
         static void build (string scene)
@@ -66,6 +67,8 @@ namespace Host
                 Build.node ("character_intern", null, 2f, 0f, BASKET_Z).AddComponent<Animator> ();
                 movingBasket (game.m_baskets[0], chair);
             }
+
+            Props.build (scene, game);
         }
 
         // The basket rides on the intern's rolling chair: the chair's clip moves it, and freezing stops the clip.
@@ -80,7 +83,7 @@ namespace Host
         }
 
         // A basket under two holders (the vacuum aims at its grandparent), with its HitSensor just below the rim.
-        static BasketBehavior basket (string name, float x, float y)
+        internal static BasketBehavior basket (string name, float x, float y)
         {
             GameObject root = Build.node (name + "_root", null, x, y, BASKET_Z);
             GameObject mount = Build.node (name + "_mount", root);
