@@ -166,4 +166,40 @@ namespace Host
             return false;
         }
     }
+
+    // A line printed once it has stayed the same for a number of frames (the meter and the wind arrow are animated), and
+    // again only when it changes.
+    sealed class Settled
+    {
+        const int FRAMES = 6;
+
+        string m_printed;
+        string m_pending;
+        int m_count;
+
+        // Called once a frame with the line of the moment: true on the frame the line settles, to be printed.
+        public bool update (string now)
+        {
+            if (now == m_printed) {
+                m_pending = null;
+                return false;
+            }
+            if (now != m_pending) {
+                m_pending = now;
+                m_count = 0;
+                return false;
+            }
+            if (++m_count < FRAMES)
+                return false;
+            m_printed = now;
+            m_pending = null;
+            return true;
+        }
+
+        public void forget ()
+        {
+            m_printed = null;
+            m_pending = null;
+        }
+    }
 }

@@ -12,8 +12,7 @@ namespace Host
         const float BOOT_TIMEOUT = 10f;
 
         public static Display s_display = new Display (Console.Out);
-        public static World s_world = new World (s_display);
-        public static PlayDisplay s_play_display = new PlayDisplay ();
+        public static World s_world = new World ();
 
         public static void register ()
         {
@@ -38,7 +37,6 @@ namespace Host
             EngineHost.Step ();
             s_display.update ();
             s_world.update ();
-            s_play_display.update ();
         }
 
         public static void run (float seconds)

@@ -1,9 +1,12 @@
-// What play shows beyond the HUD's panels and texts, printed when it changes: the swipe path (as the swipe it draws),
-// the wind's display hidden when there is no wind, each basket's size and whether it moves, and each ball catching
-// fire or bouncing.
+// What play shows beyond the HUD's panels and texts, printed when it changes: the level's fans, the swipe path (as the
+// swipe it draws), the wind's display hidden when there is no wind and the wind arrow's turn, the multiplier meter's
+// fill, each basket's size and whether it moves, each ball catching fire or bouncing, and the basket each ball was
+// thrown at and where it lands (in which basket, for a hit).
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -13,7 +16,7 @@ namespace Host
         const float SWIPE_LENGTH = 3f;
         const float MIN_BOUNCE = 2f;
 
-        readonly Display m_display;
+        GameManager m_level;
         Quaternion? m_swipe_turn;
         bool m_wind_shown;
         readonly Dictionary<BasketBehavior, float> m_sizes = new Dictionary<BasketBehavior, float> ();
@@ -21,23 +24,62 @@ namespace Host
         readonly HashSet<BasketBehavior> m_moving = new HashSet<BasketBehavior> ();
         readonly HashSet<BallBehavior> m_burning = new HashSet<BallBehavior> ();
         readonly Dictionary<BallBehavior, float> m_fall_speeds = new Dictionary<BallBehavior, float> ();
+        int m_score;
+        readonly List<BallBehavior> m_thrown = new List<BallBehavior> ();
+        readonly List<GameObject> m_fans = new List<GameObject> ();
+        string m_fans_printed;
+        readonly Settled m_fill = new Settled ();
+        readonly Settled m_arrow = new Settled ();
 
-        public World (Display display) { m_display = display; }
+        static void print (string line) { Launcher.s_display.print (line); }
 
         public void update ()
         {
-            HUDRelay hud = Object.FindObjectOfType<HUDRelay> ();
-            GameManager game = GameManager.getInstance ();
-            if (hud == null || game == null)
+            GameManager level = GameManager.getInstance ();
+            if (level != m_level) {
+                m_level = level;
+                m_thrown.Clear ();
+                m_fans.Clear ();
+                m_fans_printed = null;
+                m_fill.forget ();
+                m_arrow.forget ();
+            }
+            if (level == null)
+                return;
+            fans ();
+            HUDRelay hud = GameObject.FindObjectOfType<HUDRelay> ();
+            if (hud == null)
                 return;
             swipePath (hud.m_swipe_path_base);
             windShown (hud.m_wind_indicator_text.gameObject.activeSelf);
-            foreach (BasketBehavior basket in game.m_baskets)
+            foreach (BasketBehavior basket in level.m_baskets)
                 if (basket != null)
                     this.basket (basket);
             // Every ball keeps the touch target it was made with.
             foreach (GameObject touch in GameObject.FindGameObjectsWithTag ("ReadyBall"))
                 ball (touch.GetComponentInParent<BallBehavior> ());
+            thrown (level);
+
+            Image fill = hud.m_boost_meter.m_fill_bar;
+            if (fill.gameObject.activeInHierarchy)
+                settled (m_fill, "[meter] fill " + fill.fillAmount.ToString ("0.00"));
+            else
+                m_fill.forget ();
+
+            // The arrow is turned about its y axis: 0° for a wind blowing to the left (negative), 180° to the right.
+            Image arrow = hud.m_wind_arrow;
+            if (arrow.gameObject.activeInHierarchy) {
+                float x = (arrow.transform.rotation * new Vector3 (1f, 0f, 0f)).x;
+                double degrees = Math.Acos (Math.Max (-1f, Math.Min (1f, x))) * 180.0 / Math.PI;
+                settled (m_arrow, "[wind] arrow " + Math.Round (degrees) + "°");
+            } else
+                m_arrow.forget ();
+        }
+
+        static void settled (Settled line, string now)
+        {
+            if (line.update (now))
+                print (now);
         }
 
         // The path is turned about z from straight up; the swipe along it is the turned up vector, (-sin, cos).
@@ -51,7 +93,7 @@ namespace Host
             if (m_swipe_turn.HasValue && m_swipe_turn.Value.z == turn.z && m_swipe_turn.Value.w == turn.w)
                 return;
             m_swipe_turn = turn;
-            m_display.print (string.Format (CultureInfo.InvariantCulture, "[swipe path] swipe {0:0.00} {1:0.00}",
+            print (string.Format (CultureInfo.InvariantCulture, "[swipe path] swipe {0:0.00} {1:0.00}",
                 -SWIPE_LENGTH * 2f * turn.z * turn.w + 0f, SWIPE_LENGTH * (turn.w * turn.w - turn.z * turn.z)));
         }
 
@@ -59,7 +101,7 @@ namespace Host
         void windShown (bool shown)
         {
             if (!shown && m_wind_shown)
-                m_display.print ("[wind] none");
+                print ("[wind] none");
             m_wind_shown = shown;
         }
 
@@ -67,32 +109,76 @@ namespace Host
         {
             float size = basket.transform.localScale.x, was;
             if (m_sizes.TryGetValue (basket, out was) && was != size)
-                m_display.print ("[basket] " + basket.name + " size " + size.ToString ("0.##", CultureInfo.InvariantCulture));
+                print ("[basket] " + basket.name + " size " + size.ToString ("0.##", CultureInfo.InvariantCulture));
             m_sizes[basket] = size;
 
             Vector3 position = basket.transform.position, before;
             bool moving = m_positions.TryGetValue (basket, out before) && position != before;
             m_positions[basket] = position;
             if (moving && m_moving.Add (basket))
-                m_display.print ("[basket] " + basket.name + " moving");
+                print ("[basket] " + basket.name + " moving");
             else if (!moving && m_moving.Remove (basket))
-                m_display.print ("[basket] " + basket.name + " stopped at x " + position.x.ToString ("0.00", CultureInfo.InvariantCulture));
+                print ("[basket] " + basket.name + " stopped at x " + position.x.ToString ("0.00", CultureInfo.InvariantCulture));
         }
 
         void ball (BallBehavior ball)
         {
             bool burning = ball.m_fire_particles.Length > 0 && ball.m_fire_particles[0].gameObject.activeSelf;
             if (burning && m_burning.Add (ball))
-                m_display.print ("[ball] " + ball.m_properties.ball_type + " on fire");
+                print ("[ball] " + ball.m_properties.ball_type + " on fire");
 
             // A bounce: falling one frame, rising the next.
             if (ball.m_rigidbody == null || ball.m_rigidbody.isKinematic)
                 return;
             float speed = ball.m_rigidbody.velocity.y, fall;
             if (m_fall_speeds.TryGetValue (ball, out fall) && fall < 0f && speed >= MIN_BOUNCE)
-                m_display.print ("[ball] " + ball.m_properties.ball_type + " bounces up at "
-                    + speed.ToString ("0.0", CultureInfo.InvariantCulture));
+                print ("[ball] " + ball.m_properties.ball_type + " bounces up at " + speed.ToString ("0.0", CultureInfo.InvariantCulture));
             m_fall_speeds[ball] = speed;
+        }
+
+        // Each ball that waited to be thrown, once its shot is recorded: a hit raised the score.
+        void thrown (GameManager level)
+        {
+            BallBehavior ready = Launcher.readyBall ();
+            if (ready != null && !ready.m_shot_recorded && !m_thrown.Contains (ready))
+                m_thrown.Add (ready);
+            int score = level.m_current_state.score;
+            foreach (BallBehavior ball in m_thrown.ToArray ()) {
+                if (ball == null)
+                    m_thrown.Remove (ball);
+                else if (ball.m_shot_recorded) {
+                    m_thrown.Remove (ball);
+                    string result = score > m_score ? "in " + level.LastHitBasket : "a miss";
+                    print ("[ball] " + ball.m_properties.ball_type + " thrown at " + ball.m_basket.name
+                        + " lands at x = " + ball.transform.position.x.ToString ("0.00") + ", " + result);
+                }
+            }
+            m_score = score;
+        }
+
+        // The fans, found while the level still shows both as built; printed once the game has switched them.
+        void fans ()
+        {
+            foreach (string tag in new[] { "FanLeft", "FanRight" })
+                foreach (GameObject fan in GameObject.FindGameObjectsWithTag (tag))
+                    if (!m_fans.Contains (fan))
+                        m_fans.Add (fan);
+            if (m_fans.Count == 0)
+                return;
+            List<string> states = new List<string> ();
+            bool all_on = true;
+            foreach (GameObject fan in m_fans) {
+                if (fan == null)
+                    continue;
+                bool on = fan.activeSelf;
+                all_on &= on;
+                states.Add (fan.name + (on ? " on" : " off"));
+            }
+            string now = "[fans] " + string.Join (", ", states);
+            if (now != m_fans_printed && !(all_on && m_fans_printed == null)) {
+                m_fans_printed = now;
+                print (now);
+            }
         }
     }
 }
