@@ -9,19 +9,14 @@ namespace Host
 {
     public sealed class Display
     {
-        // Frames a text must keep its value before it is printed.
-        const int SETTLE_FRAMES = 6;
-
         readonly TextWriter m_out;
-        readonly Dictionary<Text, string> m_printed = new Dictionary<Text, string> ();
-        readonly Dictionary<Text, KeyValuePair<string, int>> m_pending = new Dictionary<Text, KeyValuePair<string, int>> ();
+        readonly Dictionary<Text, Settled> m_texts = new Dictionary<Text, Settled> ();
         readonly Dictionary<GameObject, bool> m_panels = new Dictionary<GameObject, bool> ();
         readonly Dictionary<Toggle, bool> m_toggles = new Dictionary<Toggle, bool> ();
         // This frame's answers of visible ().
         readonly Dictionary<GameObject, bool> m_visible = new Dictionary<GameObject, bool> ();
         GameObject m_hud;
         GameManager m_level;
-        int m_frame;
 
         public Display (TextWriter output) { m_out = output; }
 
@@ -29,7 +24,6 @@ namespace Host
 
         public void update ()
         {
-            m_frame++;
             GameObject hud = GameObject.Find ("HUD");
             GameManager level = GameManager.getInstance ();
             if (hud != null && level != null && level != m_level) {
@@ -38,8 +32,7 @@ namespace Host
             }
             if (hud != m_hud) {
                 m_hud = hud;
-                m_printed.Clear ();
-                m_pending.Clear ();
+                m_texts.Clear ();
                 m_panels.Clear ();
                 m_toggles.Clear ();
             }
@@ -82,38 +75,30 @@ namespace Host
         public void flush ()
         {
             m_visible.Clear ();
-            foreach (KeyValuePair<Text, KeyValuePair<string, int>> pending in new List<KeyValuePair<Text, KeyValuePair<string, int>>> (m_pending))
-                if (pending.Key != null && visible (pending.Key.gameObject))
-                    show (pending.Key, pending.Value.Key);
-            m_pending.Clear ();
+            foreach (KeyValuePair<Text, Settled> entry in m_texts) {
+                string pending = entry.Value.flush ();
+                if (pending != null && entry.Key != null && visible (entry.Key.gameObject))
+                    show (entry.Key, pending);
+            }
         }
 
+        // A shown text's text, once it has settled (a counting animation prints its end).
         void update (Text text)
         {
             if (!visible (text.gameObject)) {
-                m_printed.Remove (text);
-                m_pending.Remove (text);
+                m_texts.Remove (text);
                 return;
             }
-            string now = text.text;
-            string printed;
-            if (m_printed.TryGetValue (text, out printed) && printed == now) {
-                m_pending.Remove (text);
-                return;
-            }
-            KeyValuePair<string, int> pending;
-            if (!m_pending.TryGetValue (text, out pending) || pending.Key != now)
-                m_pending[text] = new KeyValuePair<string, int> (now, m_frame);
-            else if (m_frame - pending.Value >= SETTLE_FRAMES) {
-                show (text, now);
-                m_pending.Remove (text);
-            }
+            Settled line;
+            if (!m_texts.TryGetValue (text, out line))
+                m_texts[text] = line = new Settled ();
+            if (line.update (text.text))
+                show (text, text.text);
         }
 
         // An empty text shows nothing, and is not printed.
         void show (Text text, string now)
         {
-            m_printed[text] = now;
             if (now == "")
                 return;
             GameObject parent = text.transform.parent.gameObject;
@@ -167,15 +152,16 @@ namespace Host
         }
     }
 
-    // A line printed once it has stayed the same for a number of frames (the meter and the wind arrow are animated), and
-    // again only when it changes.
+    // A line printed once it has stayed the same for a number of frames (6 by default: texts count up, the meter and the
+    // wind arrow are animated), and again only when it changes.
     sealed class Settled
     {
-        const int FRAMES = 6;
-
+        readonly int m_frames;
         string m_printed;
         string m_pending;
         int m_count;
+
+        public Settled (int frames = 6) { m_frames = frames; }
 
         // Called once a frame with the line of the moment: true on the frame the line settles, to be printed.
         public bool update (string now)
@@ -189,11 +175,21 @@ namespace Host
                 m_count = 0;
                 return false;
             }
-            if (++m_count < FRAMES)
+            if (++m_count < m_frames)
                 return false;
             m_printed = now;
             m_pending = null;
             return true;
+        }
+
+        // The line still settling, taken as printed (null when there is none).
+        public string flush ()
+        {
+            string pending = m_pending;
+            if (pending != null)
+                m_printed = pending;
+            m_pending = null;
+            return pending;
         }
 
         public void forget ()

@@ -134,12 +134,9 @@ namespace Host
     // flames whenever it settles on another value (it follows the wind), and that it is out.
     sealed class FireReport : MonoBehaviour
     {
-        const int SETTLE_FRAMES = 30;
-
         Vector3 m_last_scale;
         bool m_grown;
-        string m_drift, m_drift_shown;
-        int m_drift_frames;
+        readonly Settled m_drift = new Settled (30);
 
         void Start ()
         {
@@ -160,12 +157,8 @@ namespace Host
             if (GetComponent<ParticleSystem> ().GetParticles (particles) == 0)
                 return;
             string drift = PropReport.format (particles[0].velocity.x);
-            m_drift_frames = drift == m_drift ? m_drift_frames + 1 : 0;
-            m_drift = drift;
-            if (m_drift_frames == SETTLE_FRAMES && drift != m_drift_shown) {
-                m_drift_shown = drift;
+            if (m_drift.update (drift))
                 PropReport.print ("fire drifts " + drift + " sideways");
-            }
         }
 
         // Not when the level goes (its FireManager is gone first).
