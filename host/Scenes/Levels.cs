@@ -28,9 +28,7 @@ namespace Host
         {
             GameObject camera = Build.node ("Main Camera", null, 0f, 0f, -10f);
             camera.tag = "MainCamera";
-            Camera view = camera.AddComponent<Camera> ();
-            view.orthographic = true;
-            view.orthographicSize = 5f;
+            camera.AddComponent<Camera> ().orthographicSize = 5f;
 
             GameObject managers = Build.node ("GameManager", null);
             GameManager game = managers.AddComponent<GameManager> ();

@@ -153,14 +153,12 @@ namespace UnityEngine
     [AttributeUsage (AttributeTargets.Field)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute (string header) { this.header = header; }
+        public HeaderAttribute (string header) { }
     }
 
     [AttributeUsage (AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public RequireComponent (Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent (Type requiredComponent) { }
     }
 }

@@ -38,9 +38,8 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public byte[] data;
         public Texture2D (int width, int height, TextureFormat format, bool mipmap) { }
-        public bool LoadImage (byte[] bytes) { data = bytes; return bytes != null; }
+        public bool LoadImage (byte[] bytes) { return bytes != null; }
     }
 }
 

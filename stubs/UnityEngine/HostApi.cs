@@ -27,13 +27,6 @@ namespace UnityEngine
         // LateUpdate, end-of-frame coroutines, the destroy queue; then time advances by 1/60 s.
         public static void Step () { Runtime.step (); }
 
-        public static void Run (float seconds)
-        {
-            int frames = (int)Math.Ceiling (seconds / FrameTime - 1e-4);
-            for (int i = 0; i < frames; i++)
-                Runtime.step ();
-        }
-
         // Names the layers of an animator's controller, as the controller asset would; each starts at weight 1.
         public static void SetAnimatorLayers (Animator animator, params string[] layers)
         {
@@ -51,9 +44,6 @@ namespace UnityEngine
 
         // Set once the game calls Application.Quit: the host ends its run.
         public static bool QuitRequested { get { return Application.s_quit_requested; } }
-
-        // The application goes to the background (true) or comes back (false).
-        public static void ApplicationPause (bool paused) { Runtime.applicationPause (paused); }
 
         // Destroys every object (OnDestroy runs) and forgets scenes, prefabs, loaded resources, input, physics state
         // and time; PlayerPrefs are read again from the file the environment names.

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's physics, plainly. 3D: no simulation, only a ray cast against box and sphere colliders
-// (the ready ball's touch target). 2D: bodies that are not kinematic move by velocity, gravity and drag; colliders are
+// Stand-in for the Unity engine's physics, plainly. 3D: no simulation, only a ray cast against box colliders (the ready
+// ball's touch target). 2D: bodies that are not kinematic move by velocity, gravity and drag; colliders are
 // axis-aligned boxes and circles from the transform's position and scale (rotation is left out); two colliders that
 // start to overlap raise OnTriggerEnter2D (one of them a trigger) or OnCollisionEnter2D (a body moving into the other
 // bounces by the materials' bounciness and loses speed along the contact by their friction), once, on both objects.
@@ -18,18 +18,16 @@ namespace UnityEngine
         internal abstract float raycast (Vector3 origin, Vector3 direction);
     }
 
+    // A box of the default size, 1 x 1 x 1, about the object's position and by its scale.
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; } = Vector3.zero;
-        public Vector3 size { get; set; } = Vector3.one;
-
         internal override float raycast (Vector3 origin, Vector3 direction)
         {
             Vector3 s = transform.lossyScale;
-            Vector3 c = transform.position + new Vector3 (center.x * s.x, center.y * s.y, center.z * s.z);
+            Vector3 c = transform.position;
             float[] o = { origin.x, origin.y, origin.z }, d = { direction.x, direction.y, direction.z };
-            float[] lo = { c.x - Math.Abs (size.x * s.x) / 2f, c.y - Math.Abs (size.y * s.y) / 2f, c.z - Math.Abs (size.z * s.z) / 2f };
-            float[] hi = { c.x + Math.Abs (size.x * s.x) / 2f, c.y + Math.Abs (size.y * s.y) / 2f, c.z + Math.Abs (size.z * s.z) / 2f };
+            float[] lo = { c.x - Math.Abs (s.x) / 2f, c.y - Math.Abs (s.y) / 2f, c.z - Math.Abs (s.z) / 2f };
+            float[] hi = { c.x + Math.Abs (s.x) / 2f, c.y + Math.Abs (s.y) / 2f, c.z + Math.Abs (s.z) / 2f };
             float enter = 0f, exit = float.MaxValue;
             for (int i = 0; i < 3; i++) {
                 if (Math.Abs (d[i]) < 1e-8f) {
@@ -42,27 +40,6 @@ namespace UnityEngine
                 exit = Math.Min (exit, Math.Max (t1, t2));
             }
             return enter <= exit ? enter : -1f;
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; } = Vector3.zero;
-        public float radius { get; set; } = 0.5f;
-
-        internal override float raycast (Vector3 origin, Vector3 direction)
-        {
-            Vector3 s = transform.lossyScale;
-            Vector3 c = transform.position + new Vector3 (center.x * s.x, center.y * s.y, center.z * s.z);
-            float r = radius * Math.Max (Math.Abs (s.x), Math.Max (Math.Abs (s.y), Math.Abs (s.z)));
-            Vector3 oc = origin - c;
-            float b = oc.x * direction.x + oc.y * direction.y + oc.z * direction.z;
-            float q = oc.x * oc.x + oc.y * oc.y + oc.z * oc.z - r * r;
-            float disc = b * b - q;
-            if (disc < 0f)
-                return -1f;
-            float t = -b - (float)Math.Sqrt (disc);
-            return t >= 0f ? t : (q <= 0f ? 0f : -1f);
         }
     }
 
@@ -116,7 +93,6 @@ namespace UnityEngine
 
         public Vector2 velocity { get; set; }
         public bool isKinematic { get; set; }
-        public float gravityScale { get; set; } = 1f;
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
 
@@ -134,7 +110,7 @@ namespace UnityEngine
                 m_force = Vector2.zero;
                 return;
             }
-            Vector2 v = velocity + (Physics2D.gravity * gravityScale + m_force) * dt;
+            Vector2 v = velocity + (Physics2D.gravity + m_force) * dt;
             v = v * (1f / (1f + drag * dt));
             m_force = Vector2.zero;
             velocity = v;

@@ -90,8 +90,7 @@ namespace UnityEngine
 
         sealed class Messages
         {
-            public MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnApplicationPause,
-                OnTriggerEnter2D, OnCollisionEnter2D;
+            public MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnTriggerEnter2D, OnCollisionEnter2D;
         }
 
         static readonly Dictionary<Type, Messages> s_messages = new Dictionary<Type, Messages> ();
@@ -107,7 +106,6 @@ namespace UnityEngine
                     LateUpdate = find (type, "LateUpdate", 0),
                     FixedUpdate = find (type, "FixedUpdate", 0),
                     OnDestroy = find (type, "OnDestroy", 0),
-                    OnApplicationPause = find (type, "OnApplicationPause", 1),
                     OnTriggerEnter2D = find (type, "OnTriggerEnter2D", 1),
                     OnCollisionEnter2D = find (type, "OnCollisionEnter2D", 1),
                 };
@@ -354,12 +352,6 @@ namespace UnityEngine
                     Messages m = messages (mb.GetType ());
                     call (mb, collision ? m.OnCollisionEnter2D : m.OnTriggerEnter2D, arg);
                 }
-        }
-
-        internal static void applicationPause (bool paused)
-        {
-            foreach (MonoBehaviour mb in behaviours ())
-                call (mb, messages (mb.GetType ()).OnApplicationPause, paused);
         }
 
         // ---- destroy
