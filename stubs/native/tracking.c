@@ -14,7 +14,6 @@ static void evkv(const char *head, int n, const char **k, const char **v) {
 typedef void (*DismissCb)(const char *json);
 typedef struct { char *res, *key, *val; } Attr;
 static Attr *s_attr; static int s_nattr, s_session;
-static DismissCb s_dismissed;
 
 void BFSwrveStartSession(void *svc) { s_session = 1; ev_add("[swrve] session_start"); }
 PlatformErrorInternal *BFSwrveStartSessionForUser(void *svc, const char *user) {
@@ -90,9 +89,8 @@ PlatformErrorInternal *BFSwrveAssociateUserInformation(void *svc, int n, const c
 PlatformErrorInternal *BFSwrveDisassociateUserInformation(void *svc, int n, const char **keys) {
     evkv("[swrve] user_info_removed", n, keys, NULL); return NULL;
 }
-void BFSwrveRegisterForMessageDismissedCallback(void *svc, DismissCb cb) { s_dismissed = cb; }
-/* Stand-in only: the user dismissed an in-app message; json is the DeepLinkData array it carried. */
-void stub_swrve_send_message_dismissed(const char *json) { if (s_dismissed) s_dismissed(json); }
+/* No in-app message is ever shown, so none is dismissed. */
+void BFSwrveRegisterForMessageDismissedCallback(void *svc, DismissCb cb) { }
 
 /* ---- Kochava ---- */
 void BFKochavaSendEvent(void *svc, const char *name, const char *value) { ev_add("[kochava] %s %s", name, value ? value : ""); }
