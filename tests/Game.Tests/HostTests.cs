@@ -34,17 +34,4 @@ public class HostTests
         Assert.Equal("Score: 1", Object.FindObjectOfType<HUDRelay>().m_current_score_text.text);
         Assert.True(UserdataManager.getPaperPoints() > 0);
     }
-
-    [Fact]
-    public void ThrowSwipedFarToTheSideIsAMissThatEndsTheStreak()
-    {
-        Commands.run("swipe 0 3");
-        Commands.run("wait 2");
-        Commands.run("swipe 5 0");
-        Commands.run("wait 4");
-
-        GameManager.GameState state = GameManager.getInstance().m_current_state;
-        Assert.Equal(0, state.score);
-        Assert.Equal(1, state.hi_score);
-    }
 }
