@@ -21,25 +21,13 @@ using Dalrovik.Platform.Social;
 using Dalrovik.Platform.Twitter;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static TestHost;
 
 public class LibraryServicesTests
 {
     [DllImport("game")] private static extern void stub_core_send_deep_link(string json);
     [DllImport("game")] private static extern void stub_core_send_pause(int pause);
-    [DllImport("game")] private static extern int stub_events_count();
-    [DllImport("game")] private static extern string stub_events_get(int i);
     [DllImport("game")] private static extern void stub_events_clear();
-
-    private static List<string> Events()
-    {
-        return Enumerable.Range(0, stub_events_count()).Select(stub_events_get).ToList();
-    }
-
-    private static T Service<T>() where T : class
-    {
-        Platform.Start();
-        return ServiceRegistry.GetService<T>();
-    }
 
     private static IGoogleGameService SignedInGoogleGame()
     {

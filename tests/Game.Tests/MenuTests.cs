@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using Host;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 // Levels, menus and the back button, localized texts and the saved user data, from a first start on a new device.
 public class MenuTests : IDisposable
@@ -31,14 +32,6 @@ public class MenuTests : IDisposable
             unsetenv("LC_ALL");
         else
             setenv("LC_ALL", s_locale, 1);
-    }
-
-    private static HUDRelay Hud => UnityEngine.Object.FindObjectOfType<HUDRelay>();
-
-    private static void Run(params string[] commands)
-    {
-        foreach (string command in commands)
-            Commands.run(command);
     }
 
     private static void Restart()

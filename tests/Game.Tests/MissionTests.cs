@@ -6,6 +6,7 @@ using Dalrovik.Platform.GoogleGame;
 using Host;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 // Missions (the tutorial, the generated and floating missions, the popup after misses) and achievements, played
 // through the host's scenes and commands.
@@ -34,19 +35,7 @@ public class MissionTests : IDisposable
         UserdataManager.setMissionExpirationTime(DateTime.Now.AddHours(1));
     }
 
-    static HUDRelay hud() { return UnityEngine.Object.FindObjectOfType<HUDRelay>(); }
-
     static bool shown(ProtoButtonMessenger panel) { return panel.GetComponent<Animator>().GetBool("on"); }
-
-    // A throw along the perfect swipe for the wind of the moment, as the swipe path shows it.
-    static void hit()
-    {
-        while (Launcher.readyBall() == null)
-            Launcher.step();
-        float angle = GameManager.getInstance().getPerfectSwipeAngle();
-        Commands.run(FormattableString.Invariant($"swipe {-3 * Math.Sin(angle)} {3 * Math.Cos(angle)}"));
-        Commands.run("wait 3");
-    }
 
     static void miss()
     {
@@ -60,7 +49,7 @@ public class MissionTests : IDisposable
     public void TutorialMissionsComeInOrderEachCompletedByAHitAndPaid()
     {
         Launcher.boot();
-        HUDRelay relay = hud();
+        HUDRelay relay = Hud;
         HUDRelay.MissionUIStructure mission = relay.m_mission_structures[0];
 
         Assert.True(shown(mission.m_mission_animator));
@@ -90,16 +79,16 @@ public class MissionTests : IDisposable
         onGeneratedMission("basket_master_cubicle");
         UserdataManager.setMissionShotsByLevel("Cubicle", 8);
         Launcher.boot();
-        Assert.Equal("Make 10 shots on the Cubicle level.", hud().m_mission_structures[0].m_mission_body_text.text);
-        hit();
+        Assert.Equal("Make 10 shots on the Cubicle level.", Hud.m_mission_structures[0].m_mission_body_text.text);
+        HitInTheWind();
         Assert.Equal(9, UserdataManager.getMissionShotsByLevel()["Cubicle"]);
 
         TestHost.Restart();
         Launcher.boot();
-        hit();
+        HitInTheWind();
         Commands.run("wait 2");
 
-        Assert.Equal("+20 paper points", hud().m_mission_reward_reward_text.text);
+        Assert.Equal("+20 paper points", Hud.m_mission_reward_reward_text.text);
         Assert.Equal(1 + 1 + 20, UserdataManager.getPaperPoints());
         Assert.NotEqual("basket_master_cubicle", UserdataManager.getCurrentMission());
         Assert.Equal(0, UserdataManager.getMissionShotsByLevel()["Cubicle"]);
@@ -117,7 +106,7 @@ public class MissionTests : IDisposable
         Assert.Matches("^(basket|object)_master_", drawn);
         Assert.NotEqual("basket_master_cubicle", drawn);
         Assert.True(UserdataManager.getMissionExpirationTime() > DateTime.Now.AddHours(1));
-        Assert.Equal(LocalizationManager.getResolvedText(drawn + "_title"), hud().m_mission_structures[0].m_mission_title_text.text);
+        Assert.Equal(LocalizationManager.getResolvedText(drawn + "_title"), Hud.m_mission_structures[0].m_mission_title_text.text);
     }
 
     [Fact]
@@ -129,7 +118,7 @@ public class MissionTests : IDisposable
         Launcher.boot();
         miss();
         miss();
-        HUDRelay.MissionUIStructure modal = hud().m_mission_structures[1];
+        HUDRelay.MissionUIStructure modal = Hud.m_mission_structures[1];
         Assert.True(shown(modal.m_mission_animator));
         Assert.Equal("Use a power-up", modal.m_mission_title_text.text);
 
@@ -138,7 +127,7 @@ public class MissionTests : IDisposable
         Commands.run("click bigger_basket_name");
         Commands.run("wait 6");
 
-        Assert.Equal("+35 paper points", hud().m_mission_reward_reward_text.text);
+        Assert.Equal("+35 paper points", Hud.m_mission_reward_reward_text.text);
         Assert.Equal(10 + 35, UserdataManager.getPaperPoints());
         Assert.Matches("^(basket|object)_master_", UserdataManager.getCurrentMission());
     }
@@ -148,7 +137,7 @@ public class MissionTests : IDisposable
     {
         onGeneratedMission("basket_master_cubicle");
         Launcher.boot();
-        ProtoButtonMessenger mission = hud().m_mission_structures[0].m_mission_animator;
+        ProtoButtonMessenger mission = Hud.m_mission_structures[0].m_mission_animator;
 
         miss();
         Assert.False(shown(mission));
@@ -183,7 +172,7 @@ public class MissionTests : IDisposable
 
         TestHost.Restart();
         Launcher.boot();
-        hit();
+        HitInTheWind();
         Assert.Equal(2, progress("cubicle_streak"));
         miss();
 
@@ -207,7 +196,7 @@ public class MissionTests : IDisposable
         UserdataManager.saveGameState("Restroom", new GameManager.GameState { multiplier_state = new GameManager.MultiplierState { level = 5, progress = 5 } });
         UserdataManager.setAchievementProgress("miss_shots", 4);
         Launcher.boot();
-        hit();
+        HitInTheWind();
         Assert.Equal(1, progress("bathroom_reach_x6"));
         Assert.Equal(0, progress("miss_shots"));
 

@@ -4,6 +4,7 @@ using System.IO;
 using Host;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 // Power-ups and throwables, bought in the store with the menu's buttons and used in play, from a first boot on a new
 // device (the tutorial's first throw has no wind).
@@ -16,14 +17,7 @@ public class PowerupTests
     }
 
     static GameManager game { get { return GameManager.getInstance(); } }
-    static HUDRelay hud { get { return UnityEngine.Object.FindObjectOfType<HUDRelay>(); } }
     static int score { get { return game.m_current_state.score; } }
-
-    static void run(params string[] commands)
-    {
-        foreach (string command in commands)
-            Commands.run(command);
-    }
 
     // Paper points through the game's own purchase of them.
     static void give(int paper_points)
@@ -33,29 +27,29 @@ public class PowerupTests
 
     static void buyPowerup(string button)
     {
-        run("click MenuButton", "click StoreTab", "click PowerupsTab", "click " + button);
+        Run("click MenuButton", "click StoreTab", "click PowerupsTab", "click " + button);
     }
 
     static void chooseThrowable(string button)
     {
-        run("click MenuButton", "click StoreTab", "click ThrowablesTab", "click " + button);
+        Run("click MenuButton", "click StoreTab", "click ThrowablesTab", "click " + button);
     }
 
     static void hitThenMiss()
     {
-        run("swipe 0 3", "wait 2", "swipe 5 0", "wait 4");
+        Run("swipe 0 3", "wait 2", "swipe 5 0", "wait 4");
     }
 
     // The swipe along the path the HUD shows: straight up turned by the path's rotation.
     static void followSwipePath()
     {
-        Quaternion turn = hud.m_swipe_path_base.transform.rotation;
-        run(string.Format(CultureInfo.InvariantCulture, "swipe {0} {1}", -6f * turn.z * turn.w, 3f * (turn.w * turn.w - turn.z * turn.z)));
+        Quaternion turn = Hud.m_swipe_path_base.transform.rotation;
+        Run(string.Format(CultureInfo.InvariantCulture, "swipe {0} {1}", -6f * turn.z * turn.w, 3f * (turn.w * turn.w - turn.z * turn.z)));
     }
 
     static bool notAvailableShown()
     {
-        return hud.m_generic_popup_animator.GetBool("on") && hud.m_generic_popup_title.text == "Not available";
+        return Hud.m_generic_popup_animator.GetBool("on") && Hud.m_generic_popup_title.text == "Not available";
     }
 
     [Fact]
@@ -65,9 +59,9 @@ public class PowerupTests
         give(100);
 
         buyPowerup("rewind_name");
-        run("wait 2");
+        Run("wait 2");
         Assert.Equal(1, score);
-        Assert.Equal("Score: 1", hud.m_current_score_text.text);
+        Assert.Equal("Score: 1", Hud.m_current_score_text.text);
 
         int paper_points = UserdataManager.getPaperPoints();
         buyPowerup("rewind_name");
@@ -83,7 +77,7 @@ public class PowerupTests
         Transform basket = game.m_baskets[0].transform;
         Assert.Equal(1.5f, basket.localScale.x);
 
-        run("swipe 0.45 3", "wait 2");
+        Run("swipe 0.45 3", "wait 2");
 
         Assert.Equal(1, score);
         Assert.Equal(1f, basket.localScale.x);
@@ -93,16 +87,16 @@ public class PowerupTests
     public void SwipePathShowsTheSwipeThatBeatsTheWind()
     {
         // The tutorial: two throws without wind, one along its own swipe path into the wind, then one more.
-        run("swipe 0 3", "wait 2", "swipe 0 3", "wait 2");
+        Run("swipe 0 3", "wait 2", "swipe 0 3", "wait 2");
         followSwipePath();
-        run("wait 2", "swipe 5 0", "wait 4");
+        Run("wait 2", "swipe 5 0", "wait 4");
         Assert.NotEqual(0f, game.Wind);
         give(100);
 
         buyPowerup("swipe_path_name");
-        Assert.True(hud.m_swipe_path_base.activeSelf);
+        Assert.True(Hud.m_swipe_path_base.activeSelf);
         followSwipePath();
-        run("wait 2");
+        Run("wait 2");
 
         Assert.Equal(1, score);
     }
@@ -112,7 +106,7 @@ public class PowerupTests
     {
         give(150);
         buyPowerup("vacuum_name");
-        run("swipe 5 0", "wait 2");
+        Run("swipe 5 0", "wait 2");
 
         Assert.Equal(1, score);
     }
@@ -122,7 +116,7 @@ public class PowerupTests
     {
         give(100);
         buyPowerup("multiplier_boost_name");
-        run("wait 1");
+        Run("wait 1");
         Assert.Equal(2, game.m_current_state.multiplier_state.level);
 
         int paper_points = UserdataManager.getPaperPoints();
@@ -140,7 +134,7 @@ public class PowerupTests
 
         buyPowerup("off_switch_name");
         Assert.Equal(0f, game.Wind);
-        run("swipe 0 3", "wait 2");
+        Run("swipe 0 3", "wait 2");
 
         Assert.Equal(1, score);
     }
@@ -148,19 +142,19 @@ public class PowerupTests
     [Fact]
     public void FreezeStopsTheInternsMovingBasketForOneThrow()
     {
-        run("click MenuButton", "click LevelsTab", "click intern_level_name", "wait 3");
+        Run("click MenuButton", "click LevelsTab", "click intern_level_name", "wait 3");
         Assert.Equal("Intern", game.Level);
         Transform basket = game.m_baskets[0].transform;
         give(100);
 
         buyPowerup("freeze_name");
         float x = basket.position.x;
-        run("wait 1");
+        Run("wait 1");
         Assert.Equal(x, basket.position.x);
 
-        run("swipe 5 0", "wait 4");
+        Run("swipe 5 0", "wait 4");
         x = basket.position.x;
-        run("wait 0.5");
+        Run("wait 0.5");
         Assert.NotEqual(x, basket.position.x);
     }
 
@@ -169,7 +163,7 @@ public class PowerupTests
     {
         buyPowerup("multiplier_boost_name");
 
-        Assert.True(hud.m_insufficient_funds_animator.GetBool("on"));
+        Assert.True(Hud.m_insufficient_funds_animator.GetBool("on"));
         Assert.Equal(1, game.m_current_state.multiplier_state.level);
     }
 
@@ -204,7 +198,7 @@ public class PowerupTests
     public void BoughtThrowableStaysOwnedAndChosenAfterARestart()
     {
         give(250);
-        run("wait 1");
+        Run("wait 1");
         int paper_points = UserdataManager.getPaperPoints();
         chooseThrowable("football_name");
         Assert.Equal(paper_points - 200, UserdataManager.getPaperPoints());
@@ -222,7 +216,7 @@ public class PowerupTests
         give(50);
         chooseThrowable("crushedcola_name");
 
-        Assert.True(hud.m_insufficient_funds_animator.GetBool("on"));
+        Assert.True(Hud.m_insufficient_funds_animator.GetBool("on"));
         Assert.False(UserdataManager.throwableIsOwned("crushedcola"));
         Assert.Equal("paper_ball", game.BallName);
     }
@@ -232,11 +226,11 @@ public class PowerupTests
     {
         give(250);
         chooseThrowable("tomato_name");
-        Assert.Equal("Locked", hud.m_generic_popup_title.text);
+        Assert.Equal("Locked", Hud.m_generic_popup_title.text);
         Assert.False(UserdataManager.throwableIsOwned("tomato"));
 
         UserdataManager.setAchievementProgress("miss_shots", 1);
-        run("click PopupButton", "click CloseButton");
+        Run("click PopupButton", "click CloseButton");
         chooseThrowable("tomato_name");
 
         Assert.Equal("tomato", game.BallName);
@@ -252,7 +246,7 @@ public class PowerupTests
         Console.SetOut(output);
         try
         {
-            run("swipe 0 3");
+            Run("swipe 0 3");
         }
         finally
         {
@@ -267,9 +261,9 @@ public class PowerupTests
     {
         UserdataManager.purchaseThrowable(throwable);
         chooseThrowable(throwable + "_name");
-        run("wait 1");
+        Run("wait 1");
         BallBehavior ball = Launcher.readyBall();
-        run("swipe 5 0");
+        Run("swipe 5 0");
         float fall = 0f, rise = 0f;
         for (int i = 0; i < 180; i++)
         {
@@ -279,7 +273,7 @@ public class PowerupTests
             if (fall < 0f)
                 rise = Math.Max(rise, speed);
         }
-        run("wait 3");
+        Run("wait 3");
         return rise;
     }
 
@@ -297,15 +291,15 @@ public class PowerupTests
     {
         BallBehavior paper = Launcher.readyBall();
         game.Wind = 0f;
-        run("swipe 5 0", "wait 4");
+        Run("swipe 5 0", "wait 4");
         UserdataManager.purchaseThrowable("burning_ball");
         chooseThrowable("burning_ball_name");
-        run("wait 1");
+        Run("wait 1");
         Assert.True(Launcher.readyBall().m_fire_particles[0].gameObject.activeSelf);
         Assert.False(paper.m_fire_particles[0].gameObject.activeSelf);
 
         game.Wind = 0f;
-        run("swipe 5 0", "wait 2");
+        Run("swipe 5 0", "wait 2");
 
         Assert.True(paper.m_fire_particles[0].gameObject.activeSelf);
     }

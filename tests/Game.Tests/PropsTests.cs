@@ -3,6 +3,7 @@ using System.IO;
 using Host;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 // The level props (host/Scenes/Props.cs): fire, water and aquarium, the boss and his coffee cup, and the characters
 // (the moving basket and its freeze: PowerupTests). Each test starts a new device on the prop's level with the throwable it needs, and throws with no
@@ -16,17 +17,6 @@ public class PropsTests
         UserdataManager.purchaseThrowable(throwable);
         UserdataManager.setCurrentThrowable(throwable);
         Launcher.boot();
-    }
-
-    // The next ball, thrown with no wind, and the time it is given to land.
-    static BallBehavior toss(string swipe, float seconds = 3f)
-    {
-        runUntil(() => Launcher.readyBall() != null);
-        BallBehavior ball = Launcher.readyBall();
-        GameManager.getInstance().Wind = 0f;
-        Commands.run("swipe " + swipe);
-        Launcher.run(seconds);
-        return ball;
     }
 
     static void runUntil(Func<bool> done)
@@ -54,7 +44,7 @@ public class PropsTests
     public void BurningBallSetsTheComputerOnFireThatGrowsIntoPlaceFollowsTheWindAndGrantsItsAchievement()
     {
         start("Medium", "burning_ball");
-        toss("3 4");
+        Throw("3 4");
 
         GameObject fire = GameObject.Find("Fire(Clone)");
         Assert.Equal(new Vector3(1f, 1f, 1.5f), fire.transform.localScale);
@@ -73,12 +63,12 @@ public class PropsTests
     public void ObjectCatchesFireOnlyFromABurningBallAndOnlyOnce()
     {
         start("Medium");
-        toss("3 4");
+        Throw("3 4");
         Assert.Null(GameObject.Find("Fire(Clone)"));
 
         GameManager.getInstance().newBallSelected("burning_ball");
-        toss("3 4");
-        PT2Ball again = (PT2Ball)toss("3 4");
+        Throw("3 4");
+        PT2Ball again = (PT2Ball)Throw("3 4");
         Assert.Contains("cpu_tower", again.m_objects_hit);
         Assert.NotNull(GameObject.Find("Fire(Clone)"));
         Assert.Equal(1, progress("overclocked_cpu"));
@@ -89,11 +79,11 @@ public class PropsTests
     {
         start("Medium", "burning_ball");
         GameObject papers = GameObject.Find("paper_stack");
-        toss("-1 0");
+        Throw("-1 0");
         GameObject fire = GameObject.Find("Fire(Clone)");
         Assert.NotNull(fire);
 
-        toss("-3 4");
+        Throw("-3 4");
         Assert.True(fire == null);
         Assert.False(papers.activeSelf);
         Assert.True(GameObject.Find("paper_stack_filed").activeSelf);
@@ -106,8 +96,8 @@ public class PropsTests
     public void FilingCabinetReactsOnlyOnce()
     {
         start("Medium");
-        toss("-3 4");
-        PT2Ball again = (PT2Ball)toss("-3 4");
+        Throw("-3 4");
+        PT2Ball again = (PT2Ball)Throw("-3 4");
         Assert.Contains("filing_cabinet", again.m_objects_hit);
 
         Assert.Equal(new[] { "Open" }, states("filing_cabinet"));
@@ -118,7 +108,7 @@ public class PropsTests
     public void BallEnteringTheAquariumWaterSplashesAndSlowsThenScoresInTheChestLeavingTheAquariumWhole()
     {
         start("Boss");
-        BallBehavior ball = toss("4 3", 0f);
+        BallBehavior ball = Throw("4 3", 0f);
         runUntil(() => ball.m_rigidbody.drag == 10f);
 
         Assert.Equal(2f, ball.m_rigidbody.angularDrag);
@@ -137,7 +127,7 @@ public class PropsTests
         {
             start("Boss", "grenade");
             AquariumBehavior aquarium = UnityEngine.Object.FindObjectOfType<AquariumBehavior>();
-            toss(swipe);
+            Throw(swipe);
 
             Assert.False(aquarium.m_intact_pieces[0].activeSelf);
             Assert.False(aquarium.m_intact_pieces[1].activeSelf);
@@ -149,7 +139,7 @@ public class PropsTests
     public void GrenadeOnTheBossMakesHimReactExplosivelyBurnsHimAndGrantsItsAchievement()
     {
         start("Boss", "grenade");
-        toss("-3 4");
+        Throw("-3 4");
 
         Assert.Equal(new[] { "HitExplosive" }, states("character_boss"));
         Assert.Equal("boss_burned", material("boss_body"));
@@ -160,9 +150,9 @@ public class PropsTests
     public void BossTakesAStaplerHeavilyAndABurningBallLightlyEachWithItsAchievement()
     {
         start("Boss", "stapler");
-        toss("-3 4");
+        Throw("-3 4");
         GameManager.getInstance().newBallSelected("burning_ball");
-        toss("-3 4");
+        Throw("-3 4");
 
         Assert.Equal(new[] { "HitHeavy", "HitLight" }, states("character_boss"));
         Assert.Equal("boss", material("boss_body"));
@@ -202,7 +192,7 @@ public class PropsTests
     {
         start("Boss");
         Animator boss = GameObject.Find("character_boss").GetComponent<Animator>();
-        toss("-1 3");
+        Throw("-1 3");
 
         Assert.Equal(1, GameManager.getInstance().m_current_state.score);
         Assert.True(boss.GetBool("FloaterInTheBowl"));
@@ -214,7 +204,7 @@ public class PropsTests
     public void JerkReactsToATomatoWithToughCrowd()
     {
         start("Easy", "tomato");
-        toss("3 4");
+        Throw("3 4");
 
         Assert.Equal(new[] { "HitLight" }, states("character_jerk"));
         Assert.Empty(states("character_sjp"));
@@ -225,7 +215,7 @@ public class PropsTests
     public void GrenadeWrecksTheJerksChairStartlingTheCoworker()
     {
         start("Easy", "grenade");
-        toss("3 4");
+        Throw("3 4");
 
         Assert.Equal(new[] { "HitExplosive" }, states("character_jerk"));
         Assert.Equal(new[] { "HitExplosive" }, states("character_sjp"));
@@ -238,8 +228,8 @@ public class PropsTests
     public void AccountantCheersANewBestAndSighsAtTheLostStreak()
     {
         start("Medium");
-        toss("0 3");
-        toss("5 0");
+        Throw("0 3");
+        Throw("5 0");
 
         Assert.Equal(new[] { "NewBest", "StreakEnd" }, states("character_accountant"));
     }
@@ -249,10 +239,10 @@ public class PropsTests
     {
         start("Medium");
         GameObject calculator = GameObject.Find("calculator");
-        toss("0 3");
+        Throw("0 3");
         Assert.Equal(new[] { "Spin" }, states("calculator"));
 
-        toss("5 0");
+        Throw("5 0");
         Assert.False(calculator.activeSelf);
     }
 
@@ -262,8 +252,8 @@ public class PropsTests
         start("Medium");
         Animator accountant = GameObject.Find("character_accountant").GetComponent<Animator>();
         int typing = accountant.GetLayerIndex("Typing");
-        toss("0 3");
-        toss("5 0", 0f);
+        Throw("0 3");
+        Throw("5 0", 0f);
         runUntil(() => states("character_accountant").Length == 2);
 
         Assert.Equal(0f, accountant.GetLayerWeight(typing));

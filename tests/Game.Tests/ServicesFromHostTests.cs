@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestHost;
 
 // Analytics, game services, the rating prompt, the quit confirmation, the privacy policy and the support mail, from
 // the host.
@@ -14,8 +14,6 @@ public class ServicesFromHostTests : IDisposable
 {
     [DllImport("game")] private static extern int stub_analytics_count();
     [DllImport("game")] private static extern string stub_analytics_get(int index);
-    [DllImport("game")] private static extern int stub_events_count();
-    [DllImport("game")] private static extern string stub_events_get(int index);
     [DllImport("game")] private static extern string stub_events_last();
     [DllImport("game")] private static extern void stub_events_clear();
     [DllImport("game")] private static extern void stub_ui_set_answer(int button);
@@ -34,32 +32,10 @@ public class ServicesFromHostTests : IDisposable
         stub_ui_set_answer(-1);
     }
 
-    private static HUDRelay Hud()
-    {
-        return UnityEngine.Object.FindObjectOfType<HUDRelay>();
-    }
-
     private List<string> Sent(string analyticsEvent)
     {
         return Enumerable.Range(m_analytics_before, stub_analytics_count() - m_analytics_before).Select(stub_analytics_get)
             .Where(line => line.StartsWith("[analytics] " + analyticsEvent + " ")).ToList();
-    }
-
-    private static List<string> Events()
-    {
-        return Enumerable.Range(0, stub_events_count()).Select(stub_events_get).ToList();
-    }
-
-    // A throw aimed against the wind so that it lands in the basket (x = 0): the swipe's share of the landing x is
-    // 6 sin(angle), the wind's 4.5 wind / 6.
-    private static void HitUnderTheWind()
-    {
-        for (int i = 0; i < 300 && Launcher.readyBall() == null; i++)
-            Launcher.step();
-        float sine = -0.125f * GameManager.getInstance().Wind;
-        float dx = 3f * sine / Mathf.Sqrt(1f - sine * sine);
-        Commands.run("swipe " + dx.ToString(CultureInfo.InvariantCulture) + " 3");
-        Commands.run("wait 2");
     }
 
     [Fact]
@@ -113,7 +89,7 @@ public class ServicesFromHostTests : IDisposable
         Launcher.boot();
         Commands.run("swipe 0 3");
         Commands.run("wait 6");
-        HitUnderTheWind();
+        HitInTheWind();
 
         string dimensions = Events().Last(line => line.StartsWith("[localytics] custom_dimensions "));
         Assert.StartsWith("[localytics] custom_dimensions 0=False 1=0 2=0 3=NO_TEST_GROUP 4=Cubicle 5=0 6=TRUE 7=", dimensions);
@@ -146,15 +122,15 @@ public class ServicesFromHostTests : IDisposable
         Assert.True(login.interactable);
         Assert.False(logout.interactable);
         Commands.run("click AchievementsButton");
-        Assert.True(Hud().m_generic_popup_animator.GetBool("on"));
-        Assert.Equal("Sign in", Hud().m_generic_popup_title.text);
+        Assert.True(Hud.m_generic_popup_animator.GetBool("on"));
+        Assert.Equal("Sign in", Hud.m_generic_popup_title.text);
 
         Commands.run("click PopupButton");
         Commands.run("click LoginButton");
         Assert.True(GameServiceManager.isLoggedIn());
         Assert.False(login.interactable);
         Commands.run("click LeaderboardsListButton");
-        Assert.False(Hud().m_generic_popup_animator.GetBool("on"));
+        Assert.False(Hud.m_generic_popup_animator.GetBool("on"));
     }
 
     [Fact]

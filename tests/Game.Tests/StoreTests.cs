@@ -8,6 +8,7 @@ using Dalrovik.Platform.Swrve;
 using Host;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 // The store and the ads from the host: the paper-point packs and the ad buyout with their prices, a purchase unpaid or
 // paid by the test's own stand-in call, restore; the banner, the interstitials and the rewarded video offers.
@@ -47,11 +48,6 @@ public class StoreTests : IDisposable
     private static string Price(string button)
     {
         return GameObject.Find(button).GetComponent<MenuButtonRelay>().m_pp_cost.text;
-    }
-
-    private static HUDRelay Hud()
-    {
-        return UnityEngine.Object.FindObjectOfType<HUDRelay>();
     }
 
     private string LastSent(string analyticsEvent)
@@ -95,8 +91,8 @@ public class StoreTests : IDisposable
         Assert.Equal(0, UserdataManager.getPaperPoints());
         Assert.False(IAPManager.adBuyoutPurchased());
         Assert.Equal(1, stub_ads_banner_shown("gameplay"));
-        Assert.True(Hud().m_generic_popup_animator.GetBool("on"));
-        Assert.Equal("Store unavailable", Hud().m_generic_popup_title.text);
+        Assert.True(Hud.m_generic_popup_animator.GetBool("on"));
+        Assert.Equal("Store unavailable", Hud.m_generic_popup_title.text);
     }
 
     [Fact]
@@ -145,7 +141,7 @@ public class StoreTests : IDisposable
 
         Assert.True(IAPManager.adBuyoutPurchased());
         Assert.Equal(0, stub_ads_banner_shown("gameplay"));
-        Assert.Equal("1 purchases restored", Hud().m_generic_popup_title.text);
+        Assert.Equal("1 purchases restored", Hud.m_generic_popup_title.text);
     }
 
     [Fact]
@@ -166,13 +162,13 @@ public class StoreTests : IDisposable
     public void WithNoVideoReadyNoRewardedVideoIsOffered()
     {
         Launcher.boot();
-        Hud().presentRewindOffer();
+        Hud.presentRewindOffer();
         Commands.run("wait 0.5");
 
-        Assert.False(Hud().m_rewind_confirmation_root.GetBool("on"));
-        Assert.False(Hud().m_incent_ad_rewind_tab.GetBool("on"));
-        Assert.False(Hud().m_multiplier_confirmation_root.GetBool("on"));
-        Assert.False(Hud().m_incent_ad_ppboost_tab.GetBool("on"));
+        Assert.False(Hud.m_rewind_confirmation_root.GetBool("on"));
+        Assert.False(Hud.m_incent_ad_rewind_tab.GetBool("on"));
+        Assert.False(Hud.m_multiplier_confirmation_root.GetBool("on"));
+        Assert.False(Hud.m_incent_ad_ppboost_tab.GetBool("on"));
     }
 
     [Fact]
@@ -180,27 +176,27 @@ public class StoreTests : IDisposable
     {
         stub_video_ad_set_ready(1);
         Launcher.boot();
-        Assert.True(Hud().m_multiplier_confirmation_root.GetBool("on"));
+        Assert.True(Hud.m_multiplier_confirmation_root.GetBool("on"));
 
         Commands.run("click BoostWatchButton");
         Commands.run("click PickerBall1");
         Commands.run("wait 1.5");
 
         Assert.Equal(4, TimedBoostManager.PPBoostMultiplier);
-        Assert.Equal("4X", Hud().m_ia_ppboost_multiplier_display.text);
-        Assert.Equal("15m", Hud().m_ia_ppboost_time_display.text);
+        Assert.Equal("4X", Hud.m_ia_ppboost_multiplier_display.text);
+        Assert.Equal("15m", Hud.m_ia_ppboost_time_display.text);
     }
 
     [Fact]
     public void AVideoWatchedForTheRewindOfferRewindsTheMissedShot()
     {
         MissAfterAHitWithAVideoReady();
-        Hud().presentRewindOffer();
+        Hud.presentRewindOffer();
         Commands.run("click RewindWatchButton");
         Commands.run("wait 2");
 
         Assert.Equal(1, GameManager.getInstance().m_current_state.score);
-        Assert.Equal("Score: 1", Hud().m_current_score_text.text);
+        Assert.Equal("Score: 1", Hud.m_current_score_text.text);
     }
 
     [Fact]
@@ -208,7 +204,7 @@ public class StoreTests : IDisposable
     {
         MissAfterAHitWithAVideoReady();
         stub_video_ad_set_ready(0);
-        Hud().presentRewindOffer();
+        Hud.presentRewindOffer();
         Commands.run("click RewindWatchButton");
         Commands.run("wait 2");
 

@@ -1,13 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Dalrovik.Platform.Core;
+using Host;
 using UnityEngine;
 
-// Shared by the tests: the saved data (PlayerPrefs) lives in a temporary file, and a test can start from nothing.
+// Shared by the tests: the saved data (PlayerPrefs) lives in a temporary file, and a test can start from nothing; what
+// several areas' tests do the same way.
 static class TestHost
 {
+    [DllImport("game")] private static extern int stub_events_count();
+    [DllImport("game")] private static extern string stub_events_get(int index);
+
     // The static fields of the game's own classes (001, the global namespace) as a new process has them.
     static readonly List<KeyValuePair<FieldInfo, object>> s_fresh_statics = new List<KeyValuePair<FieldInfo, object>>();
 
@@ -43,5 +51,48 @@ static class TestHost
         EngineHost.Reset();
         foreach (KeyValuePair<FieldInfo, object> field in s_fresh_statics)
             field.Key.SetValue(null, field.Value);
+    }
+
+    public static HUDRelay Hud => UnityEngine.Object.FindObjectOfType<HUDRelay>();
+
+    public static void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+            Commands.run(command);
+    }
+
+    // The next ball, thrown with the wind set for it (in place of the one the game rolled), and the time it is given
+    // to land.
+    public static BallBehavior Throw(string swipe, float seconds = 3f, float wind = 0f)
+    {
+        for (int i = 0; i < 600 && Launcher.readyBall() == null; i++)
+            Launcher.step();
+        BallBehavior ball = Launcher.readyBall();
+        GameManager.getInstance().Wind = wind;
+        Commands.run("swipe " + swipe);
+        Launcher.run(seconds);
+        return ball;
+    }
+
+    // A throw along the perfect swipe for the wind of the moment, as the swipe path shows it: a hit.
+    public static void HitInTheWind()
+    {
+        for (int i = 0; i < 600 && Launcher.readyBall() == null; i++)
+            Launcher.step();
+        float angle = GameManager.getInstance().getPerfectSwipeAngle();
+        Run(FormattableString.Invariant($"swipe {-3 * Math.Sin(angle)} {3 * Math.Cos(angle)}"), "wait 3");
+    }
+
+    // What the native stand-in kept of what it was handed (dialogs, posted scores, SDK events).
+    public static List<string> Events()
+    {
+        return Enumerable.Range(0, stub_events_count()).Select(stub_events_get).ToList();
+    }
+
+    // A platform service, all of them started.
+    public static T Service<T>() where T : class
+    {
+        Platform.Start();
+        return ServiceRegistry.GetService<T>();
     }
 }

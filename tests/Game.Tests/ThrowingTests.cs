@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using Host;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 // Throwing and scoring, from the host: hits (in either of the Cubicle's baskets), misses, the best streak, the
 // multiplier meter and the wind. Each test starts on a new device past the tutorial, whose missions keep the wind
@@ -21,23 +22,10 @@ public class ThrowingTests
     }
 
     static GameManager Game => GameManager.getInstance();
-    static HUDRelay Hud => UnityEngine.Object.FindObjectOfType<HUDRelay>();
-
-    // A throw with the wind set for it (in place of the one the game rolled), then the time for its shot to end.
-    static BallBehavior throwIn(float wind, string swipe, string wait)
-    {
-        while (Launcher.readyBall() == null)
-            Launcher.step();
-        BallBehavior ball = Launcher.readyBall();
-        Game.Wind = wind;
-        Commands.run(swipe);
-        Commands.run(wait);
-        return ball;
-    }
 
     // In still air, straight at the main basket; far to the right, away from both baskets.
-    static void hit() => throwIn(0f, "swipe 0 3", "wait 3");
-    static void miss() => throwIn(0f, "swipe 5 0", "wait 4");
+    static void hit() => Throw("0 3");
+    static void miss() => Throw("5 0", 4f);
 
     [Fact]
     public void HitInTheMugCountsTheStreakAndPaysBallTimesBasketTimesMultiplierTimesBoost()
@@ -46,7 +34,7 @@ public class ThrowingTests
         Launcher.boot();
         TimedBoostManager.beginMultiplierBoostPeriod(2, TimeSpan.FromMinutes(15));
 
-        BallBehavior ball = throwIn(0f, "swipe -1.5 2.6", "wait 2");
+        BallBehavior ball = Throw("-1.5 2.6", 2f);
 
         Assert.Equal("mug_basket", ball.m_basket.name);
         Assert.Equal("mug_basket", Game.LastHitBasket);
@@ -173,7 +161,7 @@ public class ThrowingTests
     {
         Launcher.boot();
 
-        BallBehavior ball = throwIn(3f, "swipe 0 3", "wait 4");
+        BallBehavior ball = Throw("0 3", 4f, wind: 3f);
 
         Assert.True(ball.m_shot_recorded);
         Assert.InRange(ball.transform.position.x, 1f, 2.5f);
