@@ -64,37 +64,35 @@ namespace Dalrovik.Platform.Core
 
         public bool Query(string key, out int rval)
         {
-            string text;
-            Query(key, out text);
-            return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out rval);
+            return int.TryParse(Text(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out rval);
         }
 
         public bool Query(string key, out ulong rval)
         {
-            string text;
-            Query(key, out text);
-            return ulong.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out rval);
+            return ulong.TryParse(Text(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out rval);
         }
 
         public bool Query(string key, out bool rval)
         {
-            string text;
-            Query(key, out text);
-            return bool.TryParse(text, out rval);
+            return bool.TryParse(Text(key), out rval);
         }
 
         public bool Query(string key, out float rval)
         {
-            string text;
-            Query(key, out text);
-            return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out rval);
+            return float.TryParse(Text(key), NumberStyles.Float, CultureInfo.InvariantCulture, out rval);
         }
 
         public bool Query(string key, out double rval)
         {
+            return double.TryParse(Text(key), NumberStyles.Float, CultureInfo.InvariantCulture, out rval);
+        }
+
+        // The native answer, or null when the key has none.
+        private string Text(string key)
+        {
             string text;
             Query(key, out text);
-            return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out rval);
+            return text;
         }
     }
 }
