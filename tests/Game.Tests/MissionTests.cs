@@ -8,8 +8,8 @@ using UnityEngine;
 using Xunit;
 using static TestHost;
 
-// Missions (the tutorial, the generated and floating missions, the popup after misses) and achievements, played
-// through the host's scenes and commands.
+// Missions (the tutorial, the generated and floating missions; the popup after misses: ThrowingTests) and
+// achievements, played through the host's scenes and commands.
 public class MissionTests : IDisposable
 {
     readonly StringWriter m_printed = new StringWriter();
@@ -130,19 +130,6 @@ public class MissionTests : IDisposable
         Assert.Equal("+35 paper points", Hud.m_mission_reward_reward_text.text);
         Assert.Equal(10 + 35, UserdataManager.getPaperPoints());
         Assert.Matches("^(basket|object)_master_", UserdataManager.getCurrentMission());
-    }
-
-    [Fact]
-    public void MissionPopupIsForcedByTheLevelsNumberOfMissesInARow()
-    {
-        onGeneratedMission("basket_master_cubicle");
-        Launcher.boot();
-        ProtoButtonMessenger mission = Hud.m_mission_structures[0].m_mission_animator;
-
-        miss();
-        Assert.False(shown(mission));
-        miss();
-        Assert.True(shown(mission));
     }
 
     [Fact]
