@@ -12,14 +12,9 @@ using static TestHost;
 // the host.
 public class ServicesFromHostTests : IDisposable
 {
-    [DllImport("game")] private static extern int stub_analytics_count();
-    [DllImport("game")] private static extern string stub_analytics_get(int index);
     [DllImport("game")] private static extern string stub_events_last();
     [DllImport("game")] private static extern void stub_events_clear();
     [DllImport("game")] private static extern void stub_ui_set_answer(int button);
-
-    // The analytics lines that earlier tests left.
-    private readonly int m_analytics_before = stub_analytics_count();
 
     public ServicesFromHostTests()
     {
@@ -30,12 +25,6 @@ public class ServicesFromHostTests : IDisposable
     public void Dispose()
     {
         stub_ui_set_answer(-1);
-    }
-
-    private List<string> Sent(string analyticsEvent)
-    {
-        return Enumerable.Range(m_analytics_before, stub_analytics_count() - m_analytics_before).Select(stub_analytics_get)
-            .Where(line => line.StartsWith("[analytics] " + analyticsEvent + " ")).ToList();
     }
 
     [Fact]

@@ -19,11 +19,6 @@ public class StoreTests : IDisposable
     [DllImport("game")] private static extern void stub_ads_set_interstitial_ready(int ready);
     [DllImport("game")] private static extern int stub_ads_banner_shown(string tag);
     [DllImport("game")] private static extern void stub_ads_reset();
-    [DllImport("game")] private static extern int stub_analytics_count();
-    [DllImport("game")] private static extern string stub_analytics_get(int index);
-
-    // The analytics lines that earlier tests left.
-    private readonly int m_analytics_before = stub_analytics_count();
 
     public StoreTests()
     {
@@ -48,12 +43,6 @@ public class StoreTests : IDisposable
     private static string Price(string button)
     {
         return GameObject.Find(button).GetComponent<MenuButtonRelay>().m_pp_cost.text;
-    }
-
-    private string LastSent(string analyticsEvent)
-    {
-        return Enumerable.Range(m_analytics_before, stub_analytics_count() - m_analytics_before).Select(stub_analytics_get)
-            .Last(line => line.StartsWith("[analytics] " + analyticsEvent + " "));
     }
 
     // A video is ready from the start: the boost offer it brings is declined, then a hit and a miss end a streak.
@@ -105,7 +94,7 @@ public class StoreTests : IDisposable
 
         Assert.Equal(500, UserdataManager.getPaperPoints());
         Assert.StartsWith("[analytics] IAP_SUCCESS IAP_ID=com.velvevan.papertoss2.android.pp_tier1 IAP_NAME=500 Paper Points VALUE=0.99 "
-            + "ITEM_TYPE=PaperPoints ITEM_NAME=pp_tier1 CURRENCY_BOUGHT=500 ITEM_AMOUNT=500 ITEM_AMOUNT_PREV=0 ", LastSent("IAP_SUCCESS"));
+            + "ITEM_TYPE=PaperPoints ITEM_NAME=pp_tier1 CURRENCY_BOUGHT=500 ITEM_AMOUNT=500 ITEM_AMOUNT_PREV=0 ", Sent("IAP_SUCCESS").Last());
 
         // The next start consumes what is still outstanding: the pack is not paid again.
         TestHost.Restart();
@@ -209,6 +198,6 @@ public class StoreTests : IDisposable
         Commands.run("wait 2");
 
         Assert.Equal(0, GameManager.getInstance().m_current_state.score);
-        Assert.StartsWith("[analytics] INCENT_VIDEO_SERVED PRESENTED=false ADS_VIEWED=0 AD_ID=YOUR_AD_UNIT_ID PLACEMENT_ID=REWIND ", LastSent("INCENT_VIDEO_SERVED"));
+        Assert.StartsWith("[analytics] INCENT_VIDEO_SERVED PRESENTED=false ADS_VIEWED=0 AD_ID=YOUR_AD_UNIT_ID PLACEMENT_ID=REWIND ", Sent("INCENT_VIDEO_SERVED").Last());
     }
 }

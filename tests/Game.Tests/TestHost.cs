@@ -15,9 +15,13 @@ static class TestHost
 {
     [DllImport("game")] private static extern int stub_events_count();
     [DllImport("game")] private static extern string stub_events_get(int index);
+    [DllImport("game")] private static extern int stub_analytics_count();
+    [DllImport("game")] private static extern string stub_analytics_get(int index);
 
     // The static fields of the game's own classes (001, the global namespace) as a new process has them.
     static readonly List<KeyValuePair<FieldInfo, object>> s_fresh_statics = new List<KeyValuePair<FieldInfo, object>>();
+    // The analytics lines that earlier tests left.
+    static int s_analytics_before;
 
     [ModuleInitializer]
     internal static void PointPlayerPrefsAtATemporaryFile()
@@ -42,6 +46,7 @@ static class TestHost
     public static void Reset()
     {
         File.Delete(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_FILE"));
+        s_analytics_before = stub_analytics_count();
         Restart();
     }
 
@@ -87,6 +92,13 @@ static class TestHost
     public static List<string> Events()
     {
         return Enumerable.Range(0, stub_events_count()).Select(stub_events_get).ToList();
+    }
+
+    // The analytics lines of an event sent since the last Reset.
+    public static List<string> Sent(string analyticsEvent)
+    {
+        return Enumerable.Range(s_analytics_before, stub_analytics_count() - s_analytics_before).Select(stub_analytics_get)
+            .Where(line => line.StartsWith("[analytics] " + analyticsEvent + " ")).ToList();
     }
 
     // A platform service, all of them started.
