@@ -70,9 +70,7 @@ static class TestHost
     // to land.
     public static BallBehavior Throw(string swipe, float seconds = 3f, float wind = 0f)
     {
-        for (int i = 0; i < 600 && Launcher.readyBall() == null; i++)
-            Launcher.step();
-        BallBehavior ball = Launcher.readyBall();
+        BallBehavior ball = ReadyBall();
         GameManager.getInstance().Wind = wind;
         Commands.run("swipe " + swipe);
         Launcher.run(seconds);
@@ -82,10 +80,17 @@ static class TestHost
     // A throw along the perfect swipe for the wind of the moment, as the swipe path shows it: a hit.
     public static void HitInTheWind()
     {
-        for (int i = 0; i < 600 && Launcher.readyBall() == null; i++)
-            Launcher.step();
+        ReadyBall();
         float angle = GameManager.getInstance().getPerfectSwipeAngle();
         Run(FormattableString.Invariant($"swipe {-3 * Math.Sin(angle)} {3 * Math.Cos(angle)}"), "wait 3");
+    }
+
+    // The ball waiting to be thrown, once one is (within 10 s).
+    static BallBehavior ReadyBall()
+    {
+        for (int i = 0; i < 600 && Launcher.readyBall() == null; i++)
+            Launcher.step();
+        return Launcher.readyBall();
     }
 
     // What the native stand-in kept of what it was handed (dialogs, posted scores, SDK events).
