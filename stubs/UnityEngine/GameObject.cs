@@ -69,14 +69,6 @@ namespace UnityEngine
             return c;
         }
 
-        public Component GetComponent (Type type)
-        {
-            foreach (Component c in m_components)
-                if (type.IsInstanceOfType (c))
-                    return c;
-            return null;
-        }
-
         public T GetComponent<T> ()
         {
             foreach (Component c in m_components)

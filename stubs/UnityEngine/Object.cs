@@ -54,8 +54,6 @@ namespace UnityEngine
                 go.transform.root.gameObject.m_dont_destroy = true;
         }
 
-        public static Object Instantiate (Object original) { return Runtime.instantiate (original, null, null); }
-        public static Object Instantiate (Object original, Vector3 position, Quaternion rotation) { return Runtime.instantiate (original, position, rotation); }
         public static T Instantiate<T> (T original) where T : Object { return (T)Runtime.instantiate (original, null, null); }
         public static T Instantiate<T> (T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Runtime.instantiate (original, position, rotation); }
 

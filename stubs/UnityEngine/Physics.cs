@@ -79,7 +79,6 @@ namespace UnityEngine
 
     public class PhysicsMaterial2D : Object
     {
-        public PhysicsMaterial2D () { }
         public PhysicsMaterial2D (string name) { m_name = name; }
 
         public float bounciness { get; set; } = 0f;
