@@ -45,6 +45,9 @@ namespace UnityEngine
         // Set once the game calls Application.Quit: the host ends its run.
         public static bool QuitRequested { get { return Application.s_quit_requested; } }
 
+        // The application goes to the background (true) or comes back (false).
+        public static void ApplicationPause (bool paused) { Runtime.applicationPause (paused); }
+
         // Destroys every object (OnDestroy runs) and forgets scenes, prefabs, loaded resources, input, physics state
         // and time; PlayerPrefs are read again from the file the environment names.
         public static void Reset ()

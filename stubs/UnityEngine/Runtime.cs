@@ -90,7 +90,8 @@ namespace UnityEngine
 
         sealed class Messages
         {
-            public MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnTriggerEnter2D, OnCollisionEnter2D;
+            public MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnApplicationPause,
+                OnTriggerEnter2D, OnCollisionEnter2D;
         }
 
         static readonly Dictionary<Type, Messages> s_messages = new Dictionary<Type, Messages> ();
@@ -106,6 +107,7 @@ namespace UnityEngine
                     LateUpdate = find (type, "LateUpdate", 0),
                     FixedUpdate = find (type, "FixedUpdate", 0),
                     OnDestroy = find (type, "OnDestroy", 0),
+                    OnApplicationPause = find (type, "OnApplicationPause", 1),
                     OnTriggerEnter2D = find (type, "OnTriggerEnter2D", 1),
                     OnCollisionEnter2D = find (type, "OnCollisionEnter2D", 1),
                 };
@@ -156,6 +158,12 @@ namespace UnityEngine
                 if (!go.m_destroyed && go.activeInHierarchy)
                     found.Add (go);
             return found;
+        }
+
+        internal static void applicationPause (bool paused)
+        {
+            foreach (MonoBehaviour mb in behaviours ())
+                call (mb, messages (mb.GetType ()).OnApplicationPause, paused);
         }
 
         static List<MonoBehaviour> behaviours ()

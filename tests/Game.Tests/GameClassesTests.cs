@@ -38,6 +38,25 @@ public class GameClassesTests
     }
 
     [Fact]
+    public void BoostClockIsToldTheSavedTimeLeftWhenTheGameComesBackFromASuspension()
+    {
+        TestHost.Reset();
+        Host.Launcher.boot();
+        TimedBoostManager.beginMultiplierBoostPeriod(3, TimeSpan.FromMinutes(15));
+        Host.Launcher.step();
+        HUDRelay hud = UnityEngine.Object.FindObjectOfType<HUDRelay>();
+        Assert.Equal("15m", hud.m_ia_ppboost_time_display.text);
+
+        // While suspended, the wall clock went on: ten of the fifteen minutes have passed.
+        EngineHost.ApplicationPause(true);
+        UserdataManager.setPPBoostExpirationTime(DateTime.Now.AddMinutes(4.5));
+        EngineHost.ApplicationPause(false);
+
+        Assert.Equal("5m", hud.m_ia_ppboost_time_display.text);
+        Assert.Equal(3, TimedBoostManager.PPBoostMultiplier);
+    }
+
+    [Fact]
     public void SwrveAttributeComesFromTheServiceOrElseFromTheDefaults()
     {
         Platform.Start();
