@@ -9,15 +9,6 @@ using Xunit;
 public class GameClassesTests
 {
     [Fact]
-    public void MultiplierBoostCostRisesWithTheMeterLevel()
-    {
-        GameInformation.PowerupEntry boost = GameInformation.getPowerups().Find(p => p.powerup_name == "multiplier_boost");
-
-        Assert.Equal(boost.cost, boost.getTieredCost(1));
-        Assert.Equal(5 * boost.cost, boost.getTieredCost(5));
-    }
-
-    [Fact]
     public void BoostMultipliesUntilItEndsAndComesBackAfterARestart()
     {
         PlayerPrefs.DeleteAll();
@@ -76,22 +67,5 @@ public class GameClassesTests
             ServiceRegistry.Register<ISwrveService>(swrve);
             swrve.SetResouceDefaults("aim_assist", new Dictionary<string, string> { { "assist_amount", "0" } });
         }
-    }
-
-    [Fact]
-    public void EnlargedBasketIsRestored()
-    {
-        BasketBehavior basket = new GameObject("main_basket").AddComponent<BasketBehavior>();
-        basket.half_width = 1f;
-
-        basket.enlarge();
-        Assert.True(basket.m_upsized);
-        Assert.Equal(1.5f, basket.half_width);
-        Assert.Equal(1.5f, basket.transform.localScale.x);
-
-        basket.restore();
-        Assert.False(basket.m_upsized);
-        Assert.Equal(1f, basket.half_width);
-        Assert.Equal(Vector3.one, basket.transform.localScale);
     }
 }

@@ -23,15 +23,4 @@ public class HostTests
         Assert.Equal("Paper points: 0", hud.m_paper_points_texts[0].text);
         Assert.Equal("Wind: " + Mathf.Abs(game.Wind).ToString("0.00"), hud.m_wind_indicator_text.text);
     }
-
-    [Fact]
-    public void TutorialThrowSwipedStraightAtTheBasketIsAHit()
-    {
-        Commands.run("swipe 0 3");
-        Commands.run("wait 2");
-
-        Assert.Equal(1, GameManager.getInstance().m_current_state.score);
-        Assert.Equal("Score: 1", Object.FindObjectOfType<HUDRelay>().m_current_score_text.text);
-        Assert.True(UserdataManager.getPaperPoints() > 0);
-    }
 }

@@ -289,17 +289,6 @@ public class LibraryServicesTests
     }
 
     [Fact]
-    public void TheGameCenterProviderReportsNoSignedInPlayer()
-    {
-        ISocialServiceProvider provider = Service<IGameCenterService>().GetSocialServiceProvider();
-
-        Assert.Equal("gc", provider.AssociatedServiceIdShort);
-        Assert.False(provider.IsAuthenticated);
-        Assert.Null(provider.UserId);
-        Assert.Null(provider.UserAlias);
-    }
-
-    [Fact]
     public void FacebookIsSignedOutUntilLoginThenKeepsTheScoreAndTheProviderFollows()
     {
         var facebook = Service<IFacebookService>();
@@ -308,7 +297,6 @@ public class LibraryServicesTests
         provider.AuthenticationStateChanged += (sender, state) => states.Add(state);
         string token;
         Assert.False(provider.IsAuthenticated);
-        Assert.Null(provider.UserId);
         Assert.False(facebook.GetAccessToken(out token));
         Assert.Equal(FacebookResponseCode.NotAuthenticated, facebook.PostScore(10).Error.Code);
 

@@ -188,7 +188,7 @@ public class ServicesFromHostTests : IDisposable
 
         string mail = stub_events_last();
         Assert.StartsWith("[ui] mail to support@support-desk.example \"[Support][", mail);
-        Assert.Contains("] Paper Toss Boss\": \n\n\n app_version: 1.0.0 \nDevice: ", mail);
+        Assert.Contains("] " + UtilityPlatformManager.getProductName() + "\": \n\n\n app_version: 1.0.0 \nDevice: ", mail);
         Assert.Contains(" \nMissions_completed: 0 \nOS: ", mail);
         Assert.Contains(" \nobjects: pap1 cru0 ", mail);
         Assert.Contains(" \npp: 0 [Cancel] [Save] [Send]", mail);

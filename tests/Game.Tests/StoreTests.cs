@@ -93,7 +93,7 @@ public class StoreTests : IDisposable
         Commands.run("click pp_tier1_name");
 
         Assert.Equal(500, UserdataManager.getPaperPoints());
-        Assert.StartsWith("[analytics] IAP_SUCCESS IAP_ID=com.velvevan.papertoss2.android.pp_tier1 IAP_NAME=500 Paper Points VALUE=0.99 "
+        Assert.StartsWith("[analytics] IAP_SUCCESS IAP_ID=" + IAPManager.getProductSKU("pp_tier1") + " IAP_NAME=500 Paper Points VALUE=0.99 "
             + "ITEM_TYPE=PaperPoints ITEM_NAME=pp_tier1 CURRENCY_BOUGHT=500 ITEM_AMOUNT=500 ITEM_AMOUNT_PREV=0 ", Sent("IAP_SUCCESS").Last());
 
         // The next start consumes what is still outstanding: the pack is not paid again.

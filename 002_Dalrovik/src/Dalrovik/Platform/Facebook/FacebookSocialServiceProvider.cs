@@ -64,7 +64,7 @@ namespace Dalrovik.Platform.Facebook
                     // GetMe is asked again on every read rather than cached, so the ID follows the
                     // current player after a login change.
                     Person me = facebookService.GetMe();
-                    id = me != null ? me.PersonId : null;
+                    id = me.PersonId;
                 }
 
                 return id;
@@ -83,7 +83,7 @@ namespace Dalrovik.Platform.Facebook
                 if (facebookService != null)
                 {
                     Person me = facebookService.GetMe();
-                    alias = me != null ? me.Alias : null;
+                    alias = me.Alias;
                 }
 
                 return alias;

@@ -64,7 +64,7 @@ namespace Dalrovik.Platform.GameCenter
                     // The player is fetched again on each read instead of being cached, so the ID
                     // follows the current login.
                     Person me = gameCenterService.GetMe();
-                    id = me != null ? me.PersonId : null;
+                    id = me.PersonId;
                 }
 
                 return id;
@@ -83,7 +83,7 @@ namespace Dalrovik.Platform.GameCenter
                 if (gameCenterService != null)
                 {
                     Person me = gameCenterService.GetMe();
-                    alias = me != null ? me.Alias : null;
+                    alias = me.Alias;
                 }
 
                 return alias;
