@@ -73,7 +73,7 @@ public class BoostMeterBehavior : MonoBehaviour
 		copyState(m_state, m_previous_state);
 		// Level 2 needs 3 steps: when progress reaches 3, it wraps to level 3 with progress 0.
 		// Level 6 is the cap and never rolls over.
-		if(m_state.level < 6 && state.progress == getTotalStepsInMultiplierLevel(state.level))
+		if(state.level < 6 && state.progress == getTotalStepsInMultiplierLevel(state.level))
 		{
 			state.progress = 0;
 			state.level++;

@@ -7,7 +7,7 @@
 #include <string.h>
 
 /* IAPResponseCode values used here. */
-enum { IAP_PRODUCT_NOT_FOUND = 1, IAP_RESTORE_FAILED = 10, IAP_DESCRIPTION_NOT_SET = 12, IAP_PURCHASING_UNAVAILABLE = 13 };
+enum { IAP_PRODUCT_NOT_FOUND = 1, IAP_DESCRIPTION_NOT_SET = 12, IAP_PURCHASING_UNAVAILABLE = 13 };
 typedef void (*SubsCb)(void *h, PlatformErrorInternal *e, int32_t len, const char *bytes);
 typedef void (*FlagCb)(void *h, PlatformErrorInternal *e, int32_t result);
 typedef void (*KeyCb)(void *h, const char *key);
@@ -140,13 +140,13 @@ int BFIAPHasProducts(void *svc) { return s_nprod > 0; }
 void BFIAPClearPurchaseHistory(void *svc) {
     while (s_nown) { s_nown--; free(s_own[s_nown].name); free(s_own[s_nown].id); }
 }
-/* Restores what was paid (stub_iap_set_purchase) and the durable products owned. */
+/* Restores what was paid (stub_iap_set_purchase) and the durable products owned; finding none is done too. */
 void BFIAPRestorePurchases(void *svc, void *h, RespCb cb) {
-    PlatformErrorInternal e; int n = 0;
+    int n = 0;
     for (int i = 0; i < s_nprod; i++) while (paid(&s_prod[i])) own(&s_prod[i]);
     for (int i = 0; i < s_nown; i++) if (owned(&s_own[i])) { s_own[i].outstanding = 1; n++; }
     show("[store] restore: %d purchase(s)", n);
-    cb(h, n ? NULL : err_at(&e, IAP_RESTORE_FAILED, "no purchases to restore"));
+    cb(h, NULL);
 }
 void BFIAPRefreshProducts(void *svc, void *h, RespCb cb) {
     PlatformErrorInternal e;
@@ -165,18 +165,23 @@ void stub_iap_set_purchase(const char *productId) {
 /* ---- rewarded video (GoogleVideoAdsResponseCode 3 = AdNotAvailable) ---- */
 typedef void (*AdCb)(void *h, PlatformErrorInternal *e, float amount, const char *currency);
 static int s_ad_ready;
+/* Ready after stub_video_ad_set_ready, or always under GAME_STUB_VIDEO_READY=1. */
+static int ad_ready(void) {
+    const char *env = getenv("GAME_STUB_VIDEO_READY");
+    return s_ad_ready || (env && atoi(env) == 1);
+}
 void BFGoogleVideoAdsShowIncentivizedVideoAd(void *svc, void *h, AdCb cb, const char *adUnit) {
     PlatformErrorInternal e;
-    if (!s_ad_ready) { cb(h, err_at(&e, 3, "no ad available"), 0, NULL); return; }
+    if (!ad_ready()) { cb(h, err_at(&e, 3, "no ad available"), 0, NULL); return; }
     s_ad_ready = 0;
     show("[ads] rewarded video %s shown", adUnit);
     cb(h, NULL, 0, "");
 }
 void BFGoogleVideoAdsPreloadAd(void *svc, void *h, RespCb cb, const char *adUnit) {
     PlatformErrorInternal e;
-    cb(h, s_ad_ready ? NULL : err_at(&e, 3, "no ad available"));
+    cb(h, ad_ready() ? NULL : err_at(&e, 3, "no ad available"));
 }
-int BFGoogleVideoAdsIsAdReady(void *svc, const char *adUnit) { return s_ad_ready; }
+int BFGoogleVideoAdsIsAdReady(void *svc, const char *adUnit) { return ad_ready(); }
 PlatformErrorInternal *BFGoogleVideoAdsCancelPreload(void *svc) { return NULL; }
 /* Stand-in only: whether a rewarded video is ready (showing one uses it up). */
 void stub_video_ad_set_ready(int ready) { s_ad_ready = ready; }

@@ -56,6 +56,7 @@ public class MenuTests : IDisposable
         Run("click HomeButton", "wait 3");
         Assert.NotSame(left, GameManager.getInstance());
         Assert.Equal("Easy", GameManager.getInstance().Level);
+        Assert.Single(Sent("SESSION_START"));
 
         Restart();
         Assert.Equal("Easy", GameManager.getInstance().Level);

@@ -70,6 +70,26 @@ public class PowerupTests
     }
 
     [Fact]
+    public void RewindToAFullMeterAtX6StaysAtX6()
+    {
+        give(400);
+        for (int level = 1; level < 6; level++)
+            buyPowerup("multiplier_boost_name");
+        while (game.m_current_state.multiplier_state.progress < 7)
+            HitInTheWind();
+        int hits = score;
+        Run("swipe 5 0", "wait 4");
+
+        buyPowerup("rewind_name");
+        Run("wait 2");
+        Assert.Equal(6, game.m_current_state.multiplier_state.level);
+        HitInTheWind();
+
+        Assert.Equal(hits + 1, score);
+        Assert.Equal(6, game.m_current_state.multiplier_state.level);
+    }
+
+    [Fact]
     public void BiggerBasketCatchesAThrowBesideTheRimThenShrinks()
     {
         give(100);

@@ -19,6 +19,8 @@ public class StoreTests : IDisposable
     [DllImport("game")] private static extern void stub_ads_set_interstitial_ready(int ready);
     [DllImport("game")] private static extern int stub_ads_banner_shown(string tag);
     [DllImport("game")] private static extern void stub_ads_reset();
+    [DllImport("libc")] private static extern int setenv(string name, string value, int overwrite);
+    [DllImport("libc")] private static extern int unsetenv(string name);
 
     public StoreTests()
     {
@@ -119,14 +121,15 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
-    public void RestoreGivesBackTheAdBuyoutPaidFor()
+    public void RestoreFindingNothingSaysSoThenGivesBackTheAdBuyoutPaidFor()
     {
         Launcher.boot();
+        Run("click MenuButton", "click SettingsTab", "click RestorePurchasesButton", "wait 0.5");
+        Assert.Equal("No purchases to restore", Hud.m_generic_popup_title.text);
+        Assert.Equal("Your restore key is " + IAPManager.getOvermindID() + ".", Hud.m_generic_popup_body.text);
+
         stub_iap_set_purchase("ad_buyout");
-        Commands.run("click MenuButton");
-        Commands.run("click SettingsTab");
-        Commands.run("click RestorePurchasesButton");
-        Commands.run("wait 0.5");
+        Run("click PopupButton", "click RestorePurchasesButton", "wait 0.5");
 
         Assert.True(IAPManager.adBuyoutPurchased());
         Assert.Equal(0, stub_ads_banner_shown("gameplay"));
@@ -186,6 +189,27 @@ public class StoreTests : IDisposable
 
         Assert.Equal(1, GameManager.getInstance().m_current_state.score);
         Assert.Equal("Score: 1", Hud.m_current_score_text.text);
+    }
+
+    [Fact]
+    public void UnderTheVideoSettingARewardedVideoIsReadyEachTime()
+    {
+        setenv("GAME_STUB_VIDEO_READY", "1", 1);
+        try
+        {
+            Launcher.boot();
+            Run("click BoostWatchButton", "click PickerBall1", "wait 1.5");
+            Assert.Equal(4, TimedBoostManager.PPBoostMultiplier);
+
+            Run("swipe 0 3", "wait 2", "swipe 5 0", "wait 4");
+            Hud.presentRewindOffer();
+            Run("click RewindWatchButton", "wait 2");
+            Assert.Equal(1, GameManager.getInstance().m_current_state.score);
+        }
+        finally
+        {
+            unsetenv("GAME_STUB_VIDEO_READY");
+        }
     }
 
     [Fact]
