@@ -96,13 +96,16 @@ namespace Host
             EngineHost.SetMousePosition (screen.x, screen.y);
         }
 
-        // A button's click (or a toggle's flip), found by the name of its object among those active.
+        // A button's click (or a toggle's flip), found by the name of its object among those active; only one the display
+        // shows can be touched.
         static void click (string name)
         {
             GameObject target = GameObject.Find (name);
             Button button = target != null ? target.GetComponent<Button> () : null;
             Toggle toggle = target != null ? target.GetComponent<Toggle> () : null;
-            if (button != null && button.interactable)
+            if ((button != null || toggle != null) && !Launcher.s_display.shown (target))
+                Launcher.s_display.print ("[host] " + name + " is not shown");
+            else if (button != null && button.interactable)
                 button.onClick.Invoke ();
             else if (toggle != null && toggle.interactable)
                 toggle.isOn = !toggle.isOn;

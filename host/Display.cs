@@ -127,6 +127,13 @@ namespace Host
             return has (own, "on") || has (own, "hidden") || has (parent, go.name);
         }
 
+        // Whether the object is shown now: active, and no Animator of it or above it hides it.
+        public bool shown (GameObject go)
+        {
+            m_visible.Clear ();
+            return visible (go);
+        }
+
         bool visible (GameObject go)
         {
             bool shown;

@@ -1,7 +1,7 @@
 // What play shows beyond the HUD's panels and texts, printed when it changes: the level's fans, the swipe path (as the
 // swipe it draws), the wind's display hidden when there is no wind and the wind arrow's turn, the multiplier meter's
 // fill, each basket's size and whether it moves, each ball catching fire or bouncing, and the basket each ball was
-// thrown at and where it lands (in which basket, for a hit).
+// thrown at and where it lands (in which basket, for a hit) or explodes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,13 +25,23 @@ namespace Host
         readonly HashSet<BallBehavior> m_burning = new HashSet<BallBehavior> ();
         readonly Dictionary<BallBehavior, float> m_fall_speeds = new Dictionary<BallBehavior, float> ();
         int m_score;
-        readonly List<BallBehavior> m_thrown = new List<BallBehavior> ();
+        readonly List<Flight> m_thrown = new List<Flight> ();
         readonly List<GameObject> m_fans = new List<GameObject> ();
         string m_fans_printed;
         readonly Settled m_fill = new Settled ();
         readonly Settled m_arrow = new Settled ();
 
         static void print (string line) { Launcher.s_display.print (line); }
+
+        // A ball that waited to be thrown, with what its [ball] line needs, kept while it is there: a ball can be
+        // destroyed in flight (a grenade explodes) before its line is printed.
+        sealed class Flight
+        {
+            public BallBehavior ball;
+            public string name, basket;
+            public float x;
+            public bool thrown;
+        }
 
         public void update ()
         {
@@ -136,21 +146,30 @@ namespace Host
             m_fall_speeds[ball] = speed;
         }
 
-        // Each ball that waited to be thrown, once its shot is recorded: a hit raised the score.
+        // Each ball that waited to be thrown, once its shot is recorded or it is destroyed in flight: a hit raised the
+        // score. A ball that flies has left the depth it waited at.
         void thrown (GameManager level)
         {
             BallBehavior ready = Launcher.readyBall ();
-            if (ready != null && !ready.m_shot_recorded && !m_thrown.Contains (ready))
-                m_thrown.Add (ready);
+            if (ready != null && !ready.m_shot_recorded && !m_thrown.Exists (flight => flight.ball == ready))
+                m_thrown.Add (new Flight { ball = ready });
             int score = level.m_current_state.score;
-            foreach (BallBehavior ball in m_thrown.ToArray ()) {
-                if (ball == null)
-                    m_thrown.Remove (ball);
-                else if (ball.m_shot_recorded) {
-                    m_thrown.Remove (ball);
+            foreach (Flight flight in m_thrown.ToArray ()) {
+                BallBehavior ball = flight.ball;
+                if (ball != null) {
+                    flight.name = ball.m_properties.ball_type;
+                    flight.basket = ball.m_basket != null ? ball.m_basket.name : null;
+                    flight.x = ball.transform.position.x;
+                    flight.thrown |= ball.transform.position.z != level.BALL_START_POS.z;
+                }
+                // A ball taken off the toss position unthrown (another throwable chosen) is dropped.
+                if (ball == null && !flight.thrown)
+                    m_thrown.Remove (flight);
+                else if (ball == null || ball.m_shot_recorded) {
+                    m_thrown.Remove (flight);
                     string result = score > m_score ? "in " + level.LastHitBasket : "a miss";
-                    print ("[ball] " + ball.m_properties.ball_type + " thrown at " + ball.m_basket.name
-                        + " lands at x = " + ball.transform.position.x.ToString ("0.00") + ", " + result);
+                    print ("[ball] " + flight.name + " thrown at " + flight.basket + (ball == null ? " explodes" : " lands")
+                        + " at x = " + flight.x.ToString ("0.00") + ", " + result);
                 }
             }
             m_score = score;

@@ -5,8 +5,8 @@
 //   -3.66 (a hit files the papers away, putting their fire out), the accountant (cheers a new best, sighs at a lost
 //   streak, waves when clicked);
 // - Easy: the jerk's chair at 3.66 and the co-worker beside it;
-// - Boss: the boss at -3.66, his coffee cup at -1.93 (a basket), the aquarium: its left glass at 3.66, its water and
-//   chest at 4.88 (a basket), its right glass at 6.1.
+// - Boss: the boss at -3.66, his coffee cup at -1.93 (a basket), the aquarium: its left glass at 3.66, its water (the
+//   fish tank's achievement) and chest at 4.88 (a basket), its right glass at 6.1.
 using System.Collections.Generic;
 using Dragonvale;
 using UnityEngine;
@@ -200,6 +200,10 @@ namespace Host
             splash.m_splash_prototype_small = s_splash_small;
             splash.m_splash_prototype_large = s_splash_large;
             water.AddComponent<WaterReport> ();
+            // A ball in the fish tank: its achievement, with no other reaction.
+            InteractiveElement fish_tank = water.AddComponent<InteractiveElement> ();
+            fish_tank.direct_trigger_achievement = "here_fishy";
+            fish_tank.m_interaction_triggers = new InteractiveElement.InteractionTrigger[0];
             GameObject broken = Build.node ("aquarium_broken", null, 4.88f, 0f, LevelScenes.BASKET_Z);
             broken.SetActive (false);
             aquarium.m_intact_pieces = new[] { Build.node ("aquarium_glass", glass), water };

@@ -63,6 +63,15 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
+    public void OnlyAShownButtonCanBeClicked()
+    {
+        Launcher.boot();
+        // The level buttons: on the closed menu, then on the menu's page not shown.
+        Run("click easy_level_name", "click MenuButton", "click StoreTab", "click easy_level_name", "wait 2");
+        Assert.Equal("Cubicle", GameManager.getInstance().Level);
+    }
+
+    [Fact]
     public void MenuTabsPopupAndBackButtonClosingPopupThenMenuThenAskingToQuit()
     {
         Launcher.boot();

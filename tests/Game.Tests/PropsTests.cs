@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -105,7 +106,7 @@ public class PropsTests
     }
 
     [Fact]
-    public void BallEnteringTheAquariumWaterSplashesAndSlowsThenScoresInTheChestLeavingTheAquariumWhole()
+    public void BallEnteringTheAquariumWaterSplashesSlowsAndUnlocksItsAchievementThenScoresInTheChestLeavingTheAquariumWhole()
     {
         start("Boss");
         BallBehavior ball = Throw("4 3", 0f);
@@ -118,6 +119,12 @@ public class PropsTests
         Launcher.run(3f);
         Assert.Equal(1, GameManager.getInstance().m_current_state.score);
         Assert.NotNull(GameObject.Find("aquarium_glass"));
+        // The fish tank's achievement, unlocked by the first ball in it only.
+        Assert.Equal("Here Fishy", Hud.m_achievements_title.text);
+        Func<int> unlocks = () => Events().Count(e => e == "[game services] achievement here_fishy unlocked");
+        int unlocked = unlocks();
+        Throw("4 3");
+        Assert.Equal(unlocked, unlocks());
     }
 
     [Fact]
@@ -139,7 +146,20 @@ public class PropsTests
     public void GrenadeOnTheBossMakesHimReactExplosivelyBurnsHimAndGrantsItsAchievement()
     {
         start("Boss", "grenade");
-        Throw("-3 4");
+        StringWriter printed = new StringWriter();
+        Display console = Launcher.s_display;
+        Launcher.s_display = new Display(printed);
+        try
+        {
+            Throw("-3 4");
+        }
+        finally
+        {
+            Launcher.s_display = console;
+        }
+
+        // The grenade is gone, and its throw is told all the same.
+        Assert.Contains("[ball] grenade thrown at main_basket explodes at x = -3.", printed.ToString());
 
         Assert.Equal(new[] { "HitExplosive" }, states("character_boss"));
         Assert.Equal("boss_burned", material("boss_body"));

@@ -129,7 +129,7 @@ public class StoreTests : IDisposable
         Assert.Equal("Your restore key is " + IAPManager.getOvermindID() + ".", Hud.m_generic_popup_body.text);
 
         stub_iap_set_purchase("ad_buyout");
-        Run("click PopupButton", "click RestorePurchasesButton", "wait 0.5");
+        Run("click PopupButton", "click MenuButton", "click SettingsTab", "click RestorePurchasesButton", "wait 0.5");
 
         Assert.True(IAPManager.adBuyoutPurchased());
         Assert.Equal(0, stub_ads_banner_shown("gameplay"));
