@@ -152,12 +152,12 @@ namespace Host
         {
             BallBehavior ready = Launcher.readyBall ();
             if (ready != null && !ready.m_shot_recorded && !m_thrown.Exists (flight => flight.ball == ready))
-                m_thrown.Add (new Flight { ball = ready });
+                m_thrown.Add (new Flight { ball = ready, name = ready.m_properties.ball_type });
             int score = level.m_current_state.score;
             foreach (Flight flight in m_thrown.ToArray ()) {
                 BallBehavior ball = flight.ball;
                 if (ball != null) {
-                    flight.name = ball.m_properties.ball_type;
+                    // A ball has its basket once it is tossed.
                     flight.basket = ball.m_basket != null ? ball.m_basket.name : null;
                     flight.x = ball.transform.position.x;
                     flight.thrown |= ball.transform.position.z != level.BALL_START_POS.z;
