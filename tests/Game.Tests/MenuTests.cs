@@ -13,9 +13,6 @@ public class MenuTests : IDisposable
     [DllImport("game")] private static extern void stub_pt2_set_owned(string name);
     [DllImport("game")] private static extern void stub_pt2_clear();
     [DllImport("game")] private static extern void stub_ui_set_answer(int button);
-    // The device's locale, as the native information service reads it.
-    [DllImport("libc")] private static extern int setenv(string name, string value, int overwrite);
-    [DllImport("libc")] private static extern int unsetenv(string name);
 
     private static readonly string s_locale = Environment.GetEnvironmentVariable("LC_ALL");
 

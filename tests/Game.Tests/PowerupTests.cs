@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -261,19 +260,9 @@ public class PowerupTests
     {
         UserdataManager.purchaseThrowable("football");
         chooseThrowable("football_name");
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            Run("swipe 0 3");
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        string printed = Printed(() => Run("swipe 0 3"));
 
-        Assert.Contains("[sound] swipe_heavy_object", output.ToString());
+        Assert.Contains("[sound] swipe_heavy_object", printed);
     }
 
     // The highest rebound of a ball thrown to the side onto the floor.

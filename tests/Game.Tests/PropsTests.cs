@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -146,20 +145,10 @@ public class PropsTests
     public void GrenadeOnTheBossMakesHimReactExplosivelyBurnsHimAndGrantsItsAchievement()
     {
         start("Boss", "grenade");
-        StringWriter printed = new StringWriter();
-        Display console = Launcher.s_display;
-        Launcher.s_display = new Display(printed);
-        try
-        {
-            Throw("-3 4");
-        }
-        finally
-        {
-            Launcher.s_display = console;
-        }
+        string printed = Printed(() => Throw("-3 4"));
 
         // The grenade is gone, and its throw is told all the same.
-        Assert.Contains("[ball] grenade thrown at main_basket explodes at x = -3.", printed.ToString());
+        Assert.Contains("[ball] grenade thrown at main_basket explodes at x = -3.", printed);
 
         Assert.Equal(new[] { "HitExplosive" }, states("character_boss"));
         Assert.Equal("boss_burned", material("boss_body"));
@@ -193,18 +182,7 @@ public class PropsTests
         Commands.run("event character_boss replaceCup");
         Assert.True(cup.activeSelf);
 
-        StringWriter sounds = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(sounds);
-        try
-        {
-            Commands.run("event character_boss snoreCycle");
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("[sound] boss_Snoring", sounds.ToString());
+        Assert.Contains("[sound] boss_Snoring", Printed(() => Commands.run("event character_boss snoreCycle")));
     }
 
     [Fact]

@@ -19,8 +19,6 @@ public class StoreTests : IDisposable
     [DllImport("game")] private static extern void stub_ads_set_interstitial_ready(int ready);
     [DllImport("game")] private static extern int stub_ads_banner_shown(string tag);
     [DllImport("game")] private static extern void stub_ads_reset();
-    [DllImport("libc")] private static extern int setenv(string name, string value, int overwrite);
-    [DllImport("libc")] private static extern int unsetenv(string name);
 
     public StoreTests()
     {

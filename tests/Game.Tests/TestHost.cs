@@ -17,6 +17,9 @@ static class TestHost
     [DllImport("game")] private static extern string stub_events_get(int index);
     [DllImport("game")] private static extern int stub_analytics_count();
     [DllImport("game")] private static extern string stub_analytics_get(int index);
+    // The process's environment, as the native stand-in reads it (the locale, the stand-in's settings).
+    [DllImport("libc")] public static extern int setenv(string name, string value, int overwrite);
+    [DllImport("libc")] public static extern int unsetenv(string name);
 
     // The static fields of the game's own classes (001, the global namespace) as a new process has them.
     static readonly List<KeyValuePair<FieldInfo, object>> s_fresh_statics = new List<KeyValuePair<FieldInfo, object>>();
@@ -91,6 +94,26 @@ static class TestHost
         for (int i = 0; i < 600 && Launcher.readyBall() == null; i++)
             Launcher.step();
         return Launcher.readyBall();
+    }
+
+    // What the host prints (its display's lines and the game's log) while the action runs.
+    public static string Printed(Action run)
+    {
+        StringWriter printed = new StringWriter();
+        TextWriter console = Console.Out;
+        Display display = Launcher.s_display;
+        Console.SetOut(printed);
+        Launcher.s_display = new Display(printed);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            Console.SetOut(console);
+            Launcher.s_display = display;
+        }
+        return printed.ToString();
     }
 
     // What the native stand-in kept of what it was handed (dialogs, posted scores, SDK events).
