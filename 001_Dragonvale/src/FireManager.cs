@@ -112,6 +112,9 @@ public class FireManager : MonoBehaviour
 			fire.transform.localScale = lerped_scale;
 			fire.transform.position = lerped_pos;
 			yield return new WaitForSeconds(0.016f);
+			// An extinguished fire stops expanding.
+			if(fire == null)
+				yield break;
 		}
 		fire.transform.localScale = new Vector3(fire_size.x, 1f, fire_size.y);
 		fire.transform.position = final_position;

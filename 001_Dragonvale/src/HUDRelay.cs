@@ -1822,10 +1822,10 @@ public class HUDRelay : MonoBehaviour
             GameObject button = Instantiate(m_store_item_prefab, Vector3.zero, Quaternion.identity) as GameObject;
             MenuButtonRelay button_relay = button.GetComponent<MenuButtonRelay>();
             string relay_name = iaps[i].iap_name;
-            // The button is instantiated before the skip check, so a culled ad-buyout still leaves
-            // a live unparented instance.
+            // The button is instantiated before the skip check, so a culled ad-buyout is destroyed.
             if( relay_name == "ad_buyout" && IAPManager.adBuyoutPurchased() ) //If the player already owns remove ads, we cull it from the scrollview 
             {
+                Destroy(button);
                 continue;
             }
             // Any IAP other than ad_buyout is treated as a paper-points pack.

@@ -24,6 +24,7 @@ public class IncentAdManager : MonoBehaviour
   /// True for 60 seconds after a rewarded video completes, and used to hold back interstitials.
   /// </summary>
   private static bool seen_video_recently = false;
+  private static int s_videos_seen = 0;
 
     public static bool interstitialAdsAreSuppressed()
     {
@@ -90,11 +91,14 @@ public class IncentAdManager : MonoBehaviour
     static IEnumerator EwaitForNextVideoAvailability()
     {
       seen_video_recently = true;
+      int video = ++s_videos_seen;
 
       // wait 60 seconds
       yield return new TimeRoutine(60f);
 
-      seen_video_recently = false;
+      // A later video's wait keeps the flag set.
+      if (video == s_videos_seen)
+        seen_video_recently = false;
     }
 
     static IEnumerator EExecuteIncentVideo( AdManager.adCallback success_callback, AdManager.adCallback failure_callback )

@@ -20,7 +20,7 @@ public class LevelLoader : MonoBehaviour
     }
 
     //  two management variables to load assets in a streaming fashion
-    private bool loading_complete;
+    private bool loading_complete = true;
     private static string s_next_level;
 
     //   public interface

@@ -73,6 +73,7 @@ public class LocalizationManager : MonoBehaviour
 	
 	public static void addLocalizationEntriesByFilename(string filename)
 	{
+		initialize();
 		extendLocalizationDictionary(filename);
 	}
 	
@@ -126,8 +127,7 @@ public class LocalizationManager : MonoBehaviour
 	
 	private static void extendLocalizationDictionary(string filename)
 	{
-		// Does not call initialize; calling it first leaves the dictionary null and the language
-		// key unset.
+		// The caller initializes first, so the dictionary and the language key are set.
 		TextAsset bindata = Resources.Load<TextAsset>(filename);
        	string[,] grid = CSVReader.SplitCsvGrid(bindata.text); 
        	

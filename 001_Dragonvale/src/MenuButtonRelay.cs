@@ -509,6 +509,7 @@ public class MenuButtonRelay : MonoBehaviour {
                 AdManager.attemptShowInterstitialAd( "gameplay_interstitial");
             }
 
+            level_loading_in_progress = true;
             LevelLoader.loadLevelWithLoadScreen(m_button_argument);
 
             // Update boss missions

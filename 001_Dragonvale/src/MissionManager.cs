@@ -172,6 +172,8 @@ public class MissionManager : MonoBehaviour
 				missionExpired( mission_name );
 				mission_name = generateRandomMission();
 				UserdataManager.setCurrentMission(mission_name);
+				// The new mission gets its own multiplier and expiry, which loadMission then reads.
+				loadMission( true );
 			}
 		}
 	}
@@ -190,10 +192,10 @@ public class MissionManager : MonoBehaviour
 		while (true)
 		{
 			// Floating prerequisites are polled four times a second, but not while a diversion is
-			// already pending.
+			// already pending or a finished mission awaits its reward.
 			yield return new TimeRoutine(0.25f);
 
-			if( s_switch_to_floating_mission == false )
+			if( s_switch_to_floating_mission == false && !s_current_mission_awaiting_completion )
 			{
 				int completed_mission_count = UserdataManager.getCompletedMissionCount();
 				// More than one completed mission means the two tutorial missions are done, which

@@ -27,9 +27,9 @@ public class MovingBasketManager : MonoBehaviour {
 		if ( freeze_material != null) {
 			Renderer[] renderers = m_render_root.GetComponentsInChildren<Renderer>();
 			for ( int i = 0; i < renderers.Length; i++) {
-				if ( i == 0) {
-					// Only the first renderer's material is saved. Unfreeze applies that one
-					// material to every renderer.
+				if ( i == 0 && standard_material == null) {
+					// Only the first renderer's material is saved, and a second freeze keeps it.
+					// Unfreeze applies that one material to every renderer.
 					standard_material = renderers[i].material;
 				}
 				renderers[i].material = freeze_material;

@@ -893,6 +893,8 @@ public class UserdataManager : MonoBehaviour {
 			
 			public static DateTime getMissionExpirationTime() {
 				string date = PlayerPrefs.GetString(StorageFields.mission_expiration_time);
+				if (String.IsNullOrEmpty(date))
+					return DateTime.MinValue;
 				DateTime dateTime = DateTime.Parse(date);
 				return dateTime;
 			}

@@ -19,6 +19,7 @@ using Dalrovik.Platform.Localytics;
 using Dalrovik.Platform.Notification;
 using Dalrovik.Platform.Social;
 using Dalrovik.Platform.Twitter;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static TestHost;
@@ -242,6 +243,10 @@ public class LibraryServicesTests
         Assert.Equal(new[] { "facebook", "google_game" }, persons.QueryAll(SocialPersonCacheQuerySortOptions.Ascending).Select(p => p.ProviderId));
         Assert.Equal(new[] { "google_game", "facebook" }, persons.QueryOwners(SocialPersonCacheQuerySortOptions.Descending).Select(p => p.ProviderId));
         Assert.IsType<Dalrovik.Platform.GoogleGame.Person>(persons.QueryByIdAndProvider(me, "google_game", SocialPersonCacheQuerySortOptions.None).Single());
+        // The cached persons written with the binder's settings read back as their own types.
+        string written = JsonConvert.SerializeObject(persons.QueryAll(SocialPersonCacheQuerySortOptions.Ascending), SerializedTypeBinder.MakeJsonSerializerSettings());
+        Assert.Equal(new[] { typeof(PersonExtended), typeof(Dalrovik.Platform.GoogleGame.Person) },
+            JsonConvert.DeserializeObject<List<Dalrovik.Platform.Social.Person>>(written, SerializedTypeBinder.MakeJsonSerializerSettings()).Select(p => p.GetType()));
         Assert.Equal(1, persons.GetNumberCachedPersonsForOwnerAndProvider(me, "facebook"));
         Assert.Equal(2, persons.GetNumberCachedPersonsForOwner(me));
         persons.ClearAllOwnerCaches("facebook");

@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using Host;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
@@ -41,7 +43,10 @@ public class MenuTests : IDisposable
     public void LevelChosenInTheMenuLoadsBehindTheLoadingScreenAndIsTheLevelOfTheNextStart()
     {
         Launcher.boot();
-        Run("click MenuButton", "click LevelsTab", "click easy_level_name");
+        Run("click MenuButton", "click LevelsTab");
+        // Another level's button tapped while the load starts is ignored.
+        GameObject.Find("easy_level_name").GetComponent<Button>().onClick.Invoke();
+        Run("click medium_level_name");
         Assert.NotNull(GameObject.Find("PT2_logo"));
 
         Run("wait 2");
@@ -122,6 +127,23 @@ public class MenuTests : IDisposable
         MenuButtonRelay vacuum = GameObject.Find("vacuum_name").GetComponent<MenuButtonRelay>();
         Assert.Equal("Vacuum", vacuum.m_title.text);
         Assert.Equal("150", vacuum.m_cost.text);
+    }
+
+    [Fact]
+    public void EntriesAddedFromAnotherTableBeforeAnyTextIsShownJoinTheTable()
+    {
+        string file = Path.Combine(AppContext.BaseDirectory, "Resources", "Localization", "added_strings.csv");
+        File.WriteAllText(file, "key,en\nadded_title,Added\n");
+        try
+        {
+            LocalizationManager.addLocalizationEntriesByFilename("Localization/added_strings");
+            Assert.Equal("Added", LocalizationManager.getResolvedText("added_title"));
+            Assert.Equal("OK", LocalizationManager.getResolvedText("okay"));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
     }
 
     [Fact]

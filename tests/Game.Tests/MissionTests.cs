@@ -110,6 +110,33 @@ public class MissionTests : IDisposable
     }
 
     [Fact]
+    public void GeneratedMissionWithNoSavedTimeLimitIsReplacedByANewDraw()
+    {
+        UserdataManager.reportMissionCompleted(2);
+        UserdataManager.setCurrentMission("basket_master_cubicle");
+        UserdataManager.setCurrentMissionMultiplier(1);
+        Launcher.boot();
+        Commands.run("wait 5");
+
+        Assert.NotEqual("basket_master_cubicle", UserdataManager.getCurrentMission());
+    }
+
+    [Fact]
+    public void GeneratedMissionCompletedByTheHitThatOffersAFloatingMissionIsPaidFirst()
+    {
+        onGeneratedMission("basket_master_cubicle");
+        UserdataManager.setMissionShotsByLevel("Cubicle", 7);
+        for (int i = 0; i < 5; i++)
+            UserdataManager.incrementMinutesPlayed();
+        Launcher.boot();
+        for (int i = 0; i < 3; i++)
+            HitInTheWind();
+        Commands.run("wait 2");
+
+        Assert.Equal("+20 paper points", Hud.m_mission_reward_reward_text.text);
+    }
+
+    [Fact]
     public void FloatingPowerupMissionOfferedAfterTwoMissesIsCompletedByTheFreePowerup()
     {
         onGeneratedMission("basket_master_cubicle");
@@ -174,6 +201,7 @@ public class MissionTests : IDisposable
         Launcher.boot();
 
         Assert.Matches("^(basket|object)_master_", UserdataManager.getCurrentMission());
+        Assert.True(UserdataManager.getMissionExpirationTime() > DateTime.Now.AddHours(1.5));
     }
 
     [Fact]

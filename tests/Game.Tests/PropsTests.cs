@@ -240,6 +240,8 @@ public class PropsTests
         Throw("0 3");
         Assert.Equal(new[] { "Spin" }, states("calculator"));
 
+        // The calculator's toggles are valid events, with no Animator parameter of their name.
+        GameObject.Find("character_accountant").GetComponent<Dragonvale.ChildStateController>().RemoveInvalidEvents();
         Throw("5 0");
         Assert.False(calculator.activeSelf);
     }

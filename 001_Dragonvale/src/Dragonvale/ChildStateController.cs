@@ -188,6 +188,10 @@ namespace Dragonvale {
 				if (!ValidFast) {
 					return false;
 				}
+				// The GameObject toggle needs no Animator parameter.
+				if (parameterName == ParamGameObjectActive) {
+					return true;
+				}
 
 				// validate animator
 				var animator = gameObject.GetComponent<Animator>();

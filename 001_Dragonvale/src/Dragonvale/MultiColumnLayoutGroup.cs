@@ -248,9 +248,9 @@ namespace Dragonvale {
 
 				RectTransform child = rectChildren[i];
 
-				// A new column starts a new cross position, or the stacking position resets to the
-				// start.
-				if (i % columns == 0) {
+				// A child of the first row starts a new column: a new cross position, or the stacking
+				// position resets to the start.
+				if (i < columns) {
 					if (columnAxis) {
 						pos = nextCross;
 					} else {

@@ -73,6 +73,22 @@ namespace Dalrovik.Platform.Social
 		{
 			return BoundTypes[typeName];
 		}
+
+		/// <summary>
+		/// Writes a registered type under the name it was registered with, which BindToType looks up.
+		/// </summary>
+		public override void BindToName (Type serializedType, out string assemblyName, out string typeName)
+		{
+			assemblyName = null;
+			typeName = null;
+			foreach (KeyValuePair<string, Type> bound in BoundTypes)
+			{
+				if (bound.Value == serializedType)
+				{
+					typeName = bound.Key;
+				}
+			}
+		}
 	
 		private static Dictionary<string, Type> BoundTypes = new Dictionary<string, Type> ();
 	}
