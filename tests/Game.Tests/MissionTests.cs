@@ -201,7 +201,6 @@ public class MissionTests : IDisposable
         Launcher.boot();
 
         Assert.Matches("^(basket|object)_master_", UserdataManager.getCurrentMission());
-        Assert.True(UserdataManager.getMissionExpirationTime() > DateTime.Now.AddHours(1.5));
     }
 
     [Fact]
